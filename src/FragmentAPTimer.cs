@@ -1,0 +1,212 @@
+using System;
+using System.Linq;
+using System.Text;
+
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Android.Graphics;
+using Android.Gms.Ads;
+using Android.Content;
+using Android.Util;
+using Android.Database.Sqlite;
+using Newtonsoft.Json.Linq;
+using Android.Text.Method;
+using Android.Support.V7.App;
+using Android.Support.V4.Util;
+using static Android.App.ActionBar;
+using Android.Views.InputMethods;
+using Android.Text;
+using static Android.Support.V7.Widget.RecyclerView;
+using Square.Picasso;
+using Android.Net.Wifi;
+using Android.Text.Style;
+using Java.Net;
+using static Android.Content.ClipData;
+using System.Globalization;
+using static Android.App.DatePickerDialog;
+using static Android.App.TimePickerDialog;
+
+namespace FGO_Helper
+{
+    /// <summary>
+    /// Works out when AP is full at one point per 5 minutes and sets a reminder alarm.
+    /// </summary>
+    public class FragmentAPTimer : Fragment
+    {
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+        }
+        
+        #region variables and interfaces
+        private EditText etCurrentAP;
+        private EditText etMaximumAP;
+        private Button btnCheck;
+        private Button btnSetAlarm;
+        private TextView tvNextAlarm;
+        #endregion
+
+        #region UI Control
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            View view = inflater.Inflate(Resource.Layout.fragment_apbp_timer, container, false);
+
+            etCurrentAP = view.FindViewById<EditText>(Resource.Id.editText);
+            etMaximumAP = view.FindViewById<EditText>(Resource.Id.editText1);
+            btnCheck = view.FindViewById<Button>(Resource.Id.button);
+            btnSetAlarm = view.FindViewById<Button>(Resource.Id.button1);
+            tvNextAlarm = view.FindViewById<TextView>(Resource.Id.textView2);
+
+            btnCheck.Click += BtnCheck_Click;
+            btnSetAlarm.Click += BtnSetAlarm_Click;
+
+            // Called after tvNextAlarm is bound, because it writes to that view.
+            loadDateTimeSharedPref();
+
+            return view;
+        }
+        #endregion
+
+        #region Button Methods
+
+        /// <summary>
+        /// BtnCheck Method
+        /// </summary>
+        private void BtnCheck_Click(object sender, EventArgs e)
+        {
+            // Only empty input is caught; int.Parse still throws on text it cannot parse.
+            if (etCurrentAP.Text == "" || etMaximumAP.Text == "")
+            {
+                MyHelperClass.msgBoxLong("Both value cannot be empty");
+                return;
+            }
+
+            int currentAP = int.Parse(etCurrentAP.Text);
+            int maximumAP = int.Parse(etMaximumAP.Text);
+
+            if (currentAP < maximumAP)
+            {
+                int remaining = maximumAP - currentAP;
+                // Five minutes per missing point, for example 20 of 140 gives 120 times 5, or 600
+                // minutes.
+                int recovertime = remaining * 5;
+
+                string str = "Your AP: {0}/{1}\n\nYou need to wait {2} minutes or at {3} for your AP to fully recover.\n";
+                string stringString = string.Format(str, currentAP.ToString(), maximumAP.ToString(), recovertime.ToString(), DateTime.Now.AddMinutes(recovertime).ToString("hh:mm tt"));
+
+                MyHelperClass.alertDialogShow("Result", stringString, Activity);
+            }
+            else
+            {
+                MyHelperClass.msgBoxLong("Current AP must be lower than Maximum AP");
+                return;
+            }
+        }
+
+        /// <summary>
+        /// BtnSetAlarm_Click Method
+        /// </summary>
+        private void BtnSetAlarm_Click(object sender, EventArgs e)
+        {
+            if (etCurrentAP.Text == "" || etMaximumAP.Text == "")
+            {
+                MyHelperClass.msgBoxLong("Both value cannot be empty");
+                return;
+            }
+
+            int currentAP = int.Parse(etCurrentAP.Text);
+            int maximumAP = int.Parse(etMaximumAP.Text);
+            // Equal or greater current AP means nothing to wait for, so no alarm is offered.
+            if (currentAP < maximumAP)
+            {
+                int remaining = maximumAP - currentAP;
+                int RecoverTime = remaining * 5;
+
+                string str = "Your AP: {0}/{1}\n\nYou need to wait {2} minutes or at {3} for your AP to fully recover.\n\nSet alarm {2} minutes from now?\n";
+                string stringString = string.Format(str, currentAP.ToString(), maximumAP.ToString(), RecoverTime.ToString(), DateTime.Now.AddMinutes(RecoverTime).ToString("hh:mm tt"));
+
+                try
+                {
+                    Android.App.AlertDialog.Builder alertDialog = new Android.App.AlertDialog.Builder(Activity);
+                    alertDialog.SetTitle("Set Alarm");
+                    alertDialog.SetMessage(stringString);
+                    // The negative button is labelled Set Alarm and the positive one Cancel, so
+                    // the button roles are swapped.
+                    alertDialog.SetNegativeButton("Set Alarm", (senderAlert, args) =>
+                    {
+                        alertDialog.Dispose();
+
+                        MyHelperClass.interstitialAdIncrement(FragmentManager);
+                        // Request code 0 keeps the AP alarm apart from the BP alarm, which uses 1.
+                        NotificationHelperClass.showNotificationAlarm(Activity, 0, DateTime.Now.AddMinutes(RecoverTime), "FGO2 Helper Notification", "Action Points is fully recovered!");
+                        MyHelperClass.alertDialogShow("Notice", "Alarm set " + RecoverTime.ToString() + " minutes from now\n\n" + DateTime.Now.AddMinutes(RecoverTime).ToString("dddd, MMMM dd 'at' hh:mm tt", CultureInfo.InvariantCulture), Activity);
+                        // The time is saved so the alarm can be scheduled again when the view is
+                        // rebuilt.
+                        saveDateTimeSharedPref(DateTime.Now.AddMinutes(RecoverTime));
+
+                    });
+                    alertDialog.SetPositiveButton("Cancel", (senderAlert, args) =>
+                    {
+                        alertDialog.Dispose();
+                    });
+                    alertDialog.Show();
+                }
+                catch (Exception)
+                {
+
+                }
+            }
+            else
+            {
+                MyHelperClass.msgBoxLong("Current AP must be lower than Maximum AP");
+                return;
+            }
+        }
+        #endregion
+
+        #region Shared Preferences
+        private void saveDateTimeSharedPref(DateTime dateVal)
+        {
+            ISharedPreferences sm = Application.Context.GetSharedPreferences("MyAlarm", FileCreationMode.Private);
+            ISharedPreferencesEditor edSm = sm.Edit();
+            // Stored with the current culture's default format, and read back by DateTime.Parse
+            // with the same culture.
+            edSm.PutString("alarmTimeAP", dateVal.ToString());
+            edSm.Commit();
+
+            TimeSpan TS = Convert.ToDateTime(dateVal).Subtract(DateTime.Now);
+            // Rounds to the nearest whole minute.
+            int diff = Convert.ToInt32(TS.TotalMinutes);
+            tvNextAlarm.Text = "Next Alarm:\n" + dateVal.ToString("dddd, MMMM dd 'at' hh:mm tt", CultureInfo.InvariantCulture) + "\n\nAP will be fully recovered within " + diff.ToString() + " minutes";
+        }
+
+        private void loadDateTimeSharedPref()
+        {
+            ISharedPreferences sm = Application.Context.GetSharedPreferences("MyAlarm", FileCreationMode.Private);
+            // With no saved value, a time ten years back is used, so the past branch shows "Alarm
+            // is not set".
+            string strDateTime = sm.GetString("alarmTimeAP", DateTime.Now.AddYears(-10).ToString());
+            DateTime dateTime = DateTime.Parse(strDateTime);
+
+            TimeSpan TS = dateTime.Subtract(DateTime.Now);
+            int diff = Convert.ToInt32(TS.TotalMinutes);
+
+            if (DateTime.Now < Convert.ToDateTime(dateTime))
+            {
+                // A saved alarm still in the future is scheduled again each time the view is
+                // created.
+                NotificationHelperClass.showNotificationAlarm(Activity, 0, dateTime, "FGO2 Helper Notification", "Action Points is fully recovered!");
+                tvNextAlarm.Text = "Next Alarm:\n" + dateTime.ToString("dddd, MMMM dd 'at' hh:mm tt", CultureInfo.InvariantCulture) + "\n\nAP will be fully recovered within " + diff.ToString() + " minutes";
+            }
+            else
+            {
+                tvNextAlarm.Text = "Alarm is not set";
+            }
+        }
+        #endregion
+    }
+}
