@@ -92,7 +92,7 @@ namespace FGO_Helper
             {
                 MyHelperClass.showProgressBar(pbLoading);
                 clientEssence = new WebClient();
-                mUrl = new System.Uri("https://script.google.com/macros/s/SCRIPT_ID/exec?sheetID=SHEET_ID&sheetName=CraftEssence");
+                mUrl = new System.Uri(MyHelperClass.scriptHost + "/macros/s/SCRIPT_ID/exec?sheetID=SHEET_ID&sheetName=CraftEssence");
                 clientEssence.DownloadDataAsync(mUrl);
                 // The handler is attached to a new WebClient on each load, so each client raises
                 // its own completion only once.

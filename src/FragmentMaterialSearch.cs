@@ -111,7 +111,7 @@ namespace FGO_Helper
 
 				clientNews = new WebClient();
 				// The region argument picks the sheet tab, e.g. "NA" loads FGO_NA.
-				mUrl = new Uri("https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_MATERIAL_SHEET_ID&sheetName=FGO_" + regParam);
+				mUrl = new Uri(MyHelperClass.scriptHost + "/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_MATERIAL_SHEET_ID&sheetName=FGO_" + regParam);
 				clientNews.DownloadDataAsync(mUrl);
 				// The handler is attached after the download starts. It still fires, because
 				// completion is raised later on the calling context.

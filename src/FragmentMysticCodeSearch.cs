@@ -92,7 +92,7 @@ namespace FGO_Helper
 				MyHelperClass.showProgressBar(pbLoading);
 
 				clientMC = new WebClient();
-				mUrl = new Uri("https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_MYSTIC_CODE_SHEET_ID&sheetName=MysticCode");
+				mUrl = new Uri(MyHelperClass.scriptHost + "/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_MYSTIC_CODE_SHEET_ID&sheetName=MysticCode");
 				clientMC.DownloadDataAsync(mUrl);
 				// The handler is attached after the call. Completion is still raised afterwards on
 				// the calling context.

@@ -119,7 +119,7 @@ namespace FGO_Helper
 			{
 				MyHelperClass.showProgressBar(pbLoading);
 
-				string url = "https://webview.fate-go.us" + newsType;
+				string url = MyHelperClass.newsSite + newsType;
 				HttpClient http = new HttpClient();
 				// Each call makes a new HttpClient. Fast repeated taps can run loads concurrently
 				// into the same list.
@@ -147,7 +147,7 @@ namespace FGO_Helper
 						{
 							// An item without a link, date or title throws here. Only that item is
 							// skipped, but the error message shows once per bad item.
-							string tempURL = "https://webview.fate-go.us" + item2.ChildNodes["a"].Attributes["href"].Value;
+							string tempURL = MyHelperClass.newsSite + item2.ChildNodes["a"].Attributes["href"].Value;
 							string tempDate = item2.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "date").InnerText;
 							string tempTitle = item2.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "title").InnerText;
 

@@ -77,7 +77,7 @@ namespace FGO_Helper
             
 
             selectedNews = newsType;
-            var myUrl = "https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec" +
+            var myUrl = MyHelperClass.scriptHost + "/macros/s/YOUR_SCRIPT_ID/exec" +
                 "?sheetID=YOUR_SHEET_ID" +
                 "&sheetName=" + newsType;
 

@@ -196,7 +196,7 @@ namespace FGO_Helper
                 MyHelperClass.showProgressBar(pbLoading);
 
                 clientServant = new WebClient();
-                mUrl = new System.Uri(@"https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_SHEET_ID&sheetName=Servant");
+                mUrl = new System.Uri(MyHelperClass.scriptHost + @"/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_SHEET_ID&sheetName=Servant");
                 clientServant.DownloadDataAsync(mUrl);
                 clientServant.DownloadDataCompleted += ClientServant_DownloadDataCompleted;
             }

@@ -16,6 +16,10 @@ namespace FGO_Helper
     /// </summary>
     public class MyHelperClass
     {
+        //hosts of the sheet web app and the news site, set through the environment (AndroidEnvironment)
+        public static string scriptHost = Environment.GetEnvironmentVariable("FGO_SCRIPT_HOST") ?? "https://script.google.com";
+        public static string newsSite = Environment.GetEnvironmentVariable("FGO_NEWS_SITE") ?? "https://webview.fate-go.us";
+
         //backpress twice   
         public static bool doubleBackToExitPressedOnce = false;
 
@@ -278,7 +282,7 @@ namespace FGO_Helper
                     try
                     {
                         var webClientSelectedValue = new System.Net.WebClient();
-                        var urlSelectedValue = new System.Uri("https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_SHEET_ID&sheetName=UpdateSheet");
+                        var urlSelectedValue = new System.Uri(scriptHost + "/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_SHEET_ID&sheetName=UpdateSheet");
                         //load every list of Info
                         webClientSelectedValue.DownloadDataAsync(urlSelectedValue);
                         // The handler is attached after the download starts, so it relies on
