@@ -47,6 +47,7 @@ namespace StandIn
         public static readonly List<Intent> Started = new List<Intent>();
         public static readonly List<string> Events = new List<string>();
         static int shownEvents;
+        static Assembly installed;
 
         public static Activity Top => Activities.LastOrDefault();
 
@@ -54,7 +55,13 @@ namespace StandIn
         public static string Start(Assembly app, string dataDir)
         {
             Install(app, dataDir);
-            var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            return Launch();
+        }
+
+        /// <summary>Starts the installed app's launcher activity.</summary>
+        public static string Launch()
+        {
+            var launcher = installed.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Loop.Invoke(() => Launch(launcher, null));
             return Settle(null);
         }
@@ -68,7 +75,7 @@ namespace StandIn
                 Started.Clear(); Events.Clear(); shownEvents = 0;
                 Online = true; Crashed = null; Interstitial = null;
                 DataDir = Path.GetFullPath(dataDir);
-                Resources = new AppResources(app);
+                Resources = new AppResources(installed = app);
                 Package = Resources.Package();
                 AppContext = new Application();
             });
@@ -146,6 +153,7 @@ namespace StandIn
             string verb = words[0], rest = words.Length > 1 ? words[1].Trim() : "";
             if (verb == "screen") return;
             if (verb == "wait") { Thread.Sleep(TimeSpan.FromSeconds(rest == "" ? 1 : double.Parse(rest))); return; }
+            if (verb == "offline" || verb == "online") { Online = verb == "online"; return; }
             if (Crashed != null || Top == null) throw new CommandException("the app is not running");
             CommandException refused = null;
             Loop.Invoke(() => { try { Act(verb, rest); } catch (CommandException e) { refused = e; } });
@@ -159,8 +167,6 @@ namespace StandIn
             string[] args = rest.Split(' ', 2);
             switch (verb)
             {
-                case "offline": Online = false; break;
-                case "online": Online = true; break;
                 case "close-ad":
                     if (Interstitial == null) throw new CommandException("no interstitial ad is showing");
                     Interstitial.Close();
@@ -287,7 +293,7 @@ namespace StandIn
             if (Interstitial != null) sb.AppendLine("*** interstitial ad is showing (close-ad) ***");
             foreach (var d in Dialogs.OfType<AlertDialog>())
             {
-                sb.AppendLine("+-- dialog: " + d.Title);
+                sb.AppendLine("+-- dialog: " + d.Title?.Replace("\n", "\n|   "));
                 if (d.Message != null) sb.AppendLine(Indent(d.Message, "|   "));
                 Print(sb, d.View, "|   ");
                 sb.AppendLine("+-- buttons: " + string.Join(" ", d.Buttons.Select(b => "[" + b.text + "]")));

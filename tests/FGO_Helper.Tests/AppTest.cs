@@ -25,22 +25,43 @@ namespace FGO_Helper.Tests
         protected readonly string DataDir = Directory.CreateTempSubdirectory("fgo-device-").FullName;
         protected string Screen;
 
+        static readonly string SampleData;
+        readonly List<SheetServer.SheetServer> ownServers = new List<SheetServer.SheetServer>();
+
         static AppTest()
         {
             string root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "FGO_Helper.slnx"))) root = Path.GetDirectoryName(root);
-            string data = Path.Combine(root, "stubs", "data");
-            try { Server = new SheetServer.SheetServer(SheetServer.SheetServer.DefaultPort, data); }
-            catch (HttpListenerException)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Server = new SheetServer.SheetServer(port, data);
-            }
+            SampleData = Path.Combine(root, "stubs", "data");
+            try { Server = new SheetServer.SheetServer(SheetServer.SheetServer.DefaultPort, SampleData); }
+            catch (HttpListenerException) { Server = new SheetServer.SheetServer(FreePort(), SampleData); }
             Environment.SetEnvironmentVariable("FGO_SCRIPT_HOST", Server.Url);
             Environment.SetEnvironmentVariable("FGO_NEWS_SITE", Server.Url);
+        }
+
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>Points the app at a server of the test's own, with a copy of the sample data as changed.</summary>
+        protected void OwnData(Action<string> change)
+        {
+            string dir = Path.Combine(DataDir, "served");
+            foreach (var file in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(dir, Path.GetRelativePath(SampleData, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            change(dir);
+            var server = new SheetServer.SheetServer(FreePort(), dir);
+            ownServers.Add(server);
+            MyHelperClass.scriptHost = MyHelperClass.newsSite = server.Url;
         }
 
         static Dictionary<FieldInfo, object> initialStatics;
@@ -56,7 +77,7 @@ namespace FGO_Helper.Tests
             .SelectMany(t => { RuntimeHelpers.RunClassConstructor(t.TypeHandle); return t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly); })
             .Where(f => !f.IsLiteral && !f.IsInitOnly);
 
-        protected string Start() => Screen = Device.Start(typeof(MainActivity).Assembly, DataDir);
+        protected string Start() => Screen = Device.Launch();
 
         protected string Run(string command) => Screen = Device.Run(command);
 
@@ -65,6 +86,7 @@ namespace FGO_Helper.Tests
         public void Dispose()
         {
             foreach (var f in initialStatics) f.Key.SetValue(null, f.Value);
+            ownServers.ForEach(s => s.Dispose());
         }
     }
 }

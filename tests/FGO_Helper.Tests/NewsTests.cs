@@ -1,0 +1,104 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Android.Content;
+using Android.Widget;
+using StandIn;
+using Xunit;
+
+namespace FGO_Helper.Tests
+{
+    public class NewsTests : AppTest
+    {
+        static string Time(string zone, int hours) => zone + ": " + DateTime.UtcNow.AddHours(hours).ToString("dddd, MMMM dd ' | ' hh:mm tt", CultureInfo.InvariantCulture);
+
+        static Intent LastIntent => Device.Started.Last();
+        static string Shared(Intent chooser) => ((Intent)chooser.Extras[Intent.ExtraIntent]).GetStringExtra(Intent.ExtraText);
+
+        [Fact]
+        public void NewsNaListsEachCategoryAndOpensOrSharesARow()
+        {
+            string utc = Time("UTC", 0), pdt = Time("PDT", -7);
+            Start();
+            Assert.Contains("tvTime \"" + utc + "\n    " + pdt + "\"", Screen);
+
+            Assert.Contains("[0] scriptIDList=Scheduled Maintenance Notice  scriptNameList=2026-12-12", Run("click btnMaintenance"));
+            Assert.Contains("[0] scriptIDList=Ver. 2.60.0 Update Details", Run("click btnUpdates"));
+            Assert.Contains("[0] scriptIDList=Login Issues on Some Devices (Resolved)", Run("click btnIssues"));
+            Assert.Contains("myList [list, 1 rows]", Screen);
+
+            Run("item myList 0");
+            Run("button Share");
+            Assert.Equal(Intent.ActionChooser, LastIntent.Action);
+            Assert.Equal(Server.Url + "/trouble/20261209/", Shared(LastIntent));
+            Run("item myList 0");
+            Run("button Open");
+            Assert.Equal(Intent.ActionView + " " + Server.Url + "/trouble/20261209/", LastIntent.Action + " " + LastIntent.Data);
+
+            Run("click btnFacebook");
+            Run("button No");
+            Assert.Equal(2, Device.Started.Count);
+            Run("click btnFacebook");
+            Run("button Yes");
+            Assert.Equal("https://www.facebook.com/FateGO.USA/", LastIntent.Data.ToString());
+        }
+
+        [Fact]
+        public void NewsJpListsEachCategoryWithLongTitlesCutAndOpensAfterTheAd()
+        {
+            string jst = Time("JST", 9);
+            Start();
+            Run("drawer News (JP)");
+            Assert.Contains("tvTime \"" + jst + "\"", Screen);
+            Assert.Contains("[1] scriptIDList=Limited Time Summoning Campaign featuring the newe...  scriptNameList=2026-12-08", Screen);
+            Assert.Contains("[0] scriptIDList=Scheduled Maintenance on December 12", Run("click btnMaintenance"));
+            Assert.Contains("[0] scriptIDList=Version 2.60.0 Update", Run("click btnUpdates"));
+            Assert.Contains("[0] scriptIDList=Login Issue Fixed", Run("click btnIssues"));
+
+            Run("item lvNews 0");
+            Run("button Share");
+            Assert.Equal("http://127.0.0.1:5080/jp/trouble/12", Shared(LastIntent));
+            Run("item lvNews 0");
+            Assert.Contains("*** interstitial ad is showing", Run("button Open"));
+            Assert.Single(Device.Started);
+            Run("close-ad");
+            Assert.Equal("http://127.0.0.1:5080/jp/trouble/12", LastIntent.Data.ToString());
+        }
+
+        [Fact]
+        public void OfflineLoadsNothingOnEitherPage()
+        {
+            Run("offline");
+            Start();
+            Assert.Contains("> toast: Please make sure you have an stable Internet Connection and Try again", Screen);
+            Assert.Null(Device.Top.FindViewById<ListView>(Resource.Id.myList).Adapter);
+            Run("drawer News (JP)");
+            Assert.Contains("> toast: Please make sure you have an stable Internet Connection", Screen);
+            Assert.Null(Device.Top.FindViewById<ListView>(Resource.Id.lvNews).Adapter);
+        }
+
+        [Fact]
+        public void EmptyCategoriesAndBrokenItemsAreReported()
+        {
+            OwnData(dir =>
+            {
+                File.WriteAllText(Path.Combine(dir, "sheets/YOUR_SHEET_ID/Trouble.tsv"), "news_date\tnews_title\tnews_link\n");
+                File.WriteAllText(Path.Combine(dir, "site/trouble/index.html"), "<html><body><p>Down for maintenance</p></body></html>");
+                File.WriteAllText(Path.Combine(dir, "site/update/index.html"), "<ul class=\"list\"><li><a href=\"/a/\"><div class=\"title\">No date</div></a></li>"
+                    + "<li><a href=\"/b/\"><div class=\"date\">2026-12-01</div></a></li><li><a href=\"/c/\"><div class=\"date\">2026-12-02</div><div class=\"title\">Kept</div></a></li></ul>");
+            });
+            Start();
+            Run("click btnUpdates");
+            Assert.Equal(2, Screen.Split("> toast: Error Getting News Data").Length - 1);
+            Assert.Contains("myList [list, 1 rows]\n        [0] scriptIDList=Kept", Screen);
+
+            Assert.Contains("+-- dialog: Whoops!", Run("click btnIssues"));
+            Assert.Contains("myList [list, 0 rows]", Screen);
+            Run("button OK");
+            Run("drawer News (JP)");
+            Assert.Contains("+-- dialog: Whoops!", Run("click btnIssues"));
+            Assert.Contains("lvNews [list, 0 rows]", Screen);
+        }
+    }
+}
