@@ -81,6 +81,15 @@ namespace FGO_Helper.Tests
 
         protected string Run(string command) => Screen = Device.Run(command);
 
+        /// <summary>Runs the command and closes the interstitial ad that it brought up, if any.</summary>
+        protected string RunClosingAds(string command)
+        {
+            Run(command);
+            return Device.Interstitial != null ? Run("close-ad") : Screen;
+        }
+
+        protected static string LastIntent => Device.Started.Last().Action.Replace("android.intent.action.", "") + " " + Device.Started.Last().Data;
+
         protected static int Pref(string file, string key) => Application.Context.GetSharedPreferences(file, 0).GetInt(key, 0);
 
         public void Dispose()
