@@ -177,6 +177,8 @@ namespace Android.App
 
     public class Dialog : Java.Lang.Object
     {
+        internal Activity Owner;
+
         public void Dismiss() => Device.Dialogs.Remove(this);
     }
 
@@ -216,6 +218,7 @@ namespace Android.App
             {
                 if (context is Activity a && a.Finishing) throw new InvalidOperationException("Unable to add window -- activity is finishing");
                 dialog.Buttons.Sort((x, y) => x.which.CompareTo(y.which));
+                dialog.Owner = context as Activity ?? Device.Top;
                 Device.Dialogs.Add(dialog);
                 return dialog;
             }

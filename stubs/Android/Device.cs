@@ -50,6 +50,7 @@ namespace StandIn
         static Assembly installed;
 
         public static Activity Top => Activities.LastOrDefault();
+        static AlertDialog TopDialog => Dialogs.OfType<AlertDialog>().LastOrDefault(d => d.Owner == Top);
 
         /// <summary>Installs the app, then starts its launcher activity as the home screen's icon would.</summary>
         public static string Start(Assembly app, string dataDir)
@@ -143,8 +144,9 @@ namespace StandIn
         {
             if (!Activities.Remove(activity)) return;
             activity.PerformDestroy();
+            Dialogs.RemoveAll(d => d.Owner == activity);
             if (Top != null) Top.PerformResume();
-            else { Dialogs.Clear(); Log("app finished"); }
+            else Log("app finished");
         }
 
         static void Execute(string line)
@@ -163,7 +165,7 @@ namespace StandIn
         static void Act(string verb, string rest)
         {
             var top = Top;
-            var dialog = Dialogs.LastOrDefault() as AlertDialog;
+            var dialog = TopDialog;
             string[] args = rest.Split(' ', 2);
             switch (verb)
             {
@@ -203,7 +205,7 @@ namespace StandIn
                     top.PerformSave(state);
                     Activities.Remove(top);
                     top.PerformDestroy();
-                    Dialogs.Clear();
+                    Dialogs.RemoveAll(d => d.Owner == top);
                     Launch(top.GetType(), state);
                     break;
                 case "alarms":
@@ -248,13 +250,13 @@ namespace StandIn
         static void Covered(bool forActivity)
         {
             if (Interstitial != null) throw new CommandException("an interstitial ad covers the screen");
-            if (forActivity && Dialogs.Count > 0) throw new CommandException("a dialog is open");
+            if (forActivity && TopDialog != null) throw new CommandException("a dialog is open");
         }
 
         static T Reachable<T>(string idName) where T : View
         {
             Covered(false);
-            var root = Dialogs.LastOrDefault() is AlertDialog d ? d.View : Top.Content;
+            var root = TopDialog != null ? TopDialog.View : Top.Content;
             var view = Tree(root).FirstOrDefault(v => v.Id != 0 && Resources.IdName(v.Id) == idName)
                 ?? throw new CommandException("no view " + idName + " on screen");
             if (!(view is T typed)) throw new CommandException(idName + " is not a " + typeof(T).Name);
@@ -291,7 +293,7 @@ namespace StandIn
                 Print(sb, top.Content, "");
             }
             if (Interstitial != null) sb.AppendLine("*** interstitial ad is showing (close-ad) ***");
-            foreach (var d in Dialogs.OfType<AlertDialog>())
+            foreach (var d in Dialogs.OfType<AlertDialog>().Where(d => d.Owner == top))
             {
                 sb.AppendLine("+-- dialog: " + d.Title?.Replace("\n", "\n|   "));
                 if (d.Message != null) sb.AppendLine(Indent(d.Message, "|   "));
