@@ -1,6 +1,6 @@
-// Stand-in for Google Play Services Ads: a plain stand-in with no ad network. The banner shows once
-// loaded; an interstitial is loaded on the main loop, shown over the app until closed, and closing it
-// tells its AdListener.
+// Stand-in for Google Play Services Ads: a plain stand-in with no ad network. An ad loads only while
+// the device is online: the banner shows once loaded; an interstitial is loaded on the main loop, shown
+// over the app until closed, and closing it tells its AdListener.
 using Android.Content;
 using Android.Views;
 using StandIn;
@@ -24,7 +24,7 @@ namespace Android.Gms.Ads
     {
         bool loaded;
         public AdView(Context c) : base(c) { }
-        public void LoadAd(AdRequest request) { loaded = true; }
+        public void LoadAd(AdRequest request) { loaded = Device.Online; }
         public void Pause() { }
         public void Resume() { }
         public void Destroy() { loaded = false; }
@@ -42,7 +42,8 @@ namespace Android.Gms.Ads
         public void LoadAd(AdRequest request)
         {
             if (AdUnitId == null) throw new Java.Lang.IllegalStateException("The ad unit ID must be set on InterstitialAd before loadAd is called.");
-            Device.Loop.Enqueue(() => IsLoaded = true);
+            if (Device.Online) Device.Loop.Enqueue(() => IsLoaded = true);
+            else Device.Log("interstitial ad failed to load: no network");
         }
 
         public void Show()
