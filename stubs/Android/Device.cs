@@ -15,9 +15,9 @@ using Android.Gms.Ads;
 using Android.OS;
 using Android.Support.V4.Widget;
 using Android.Support.V7.App;
-using AlertDialog = Android.App.AlertDialog;
 using Android.Views;
 using Android.Widget;
+using AlertDialog = Android.App.AlertDialog;
 
 namespace StandIn
 {

@@ -102,7 +102,7 @@ namespace Android.Support.V4.Widget
         {
             if (open == value || Drawer == null) return;
             open = value;
-            Device.Loop.Enqueue(() => listeners.ToList().ForEach(l => { if (open) l.OnDrawerOpened(Drawer); else l.OnDrawerClosed(Drawer); }));
+            Device.Loop.Enqueue(() => listeners.ToList().ForEach(l => { if (value) l.OnDrawerOpened(Drawer); else l.OnDrawerClosed(Drawer); }));
         }
 
         internal override IEnumerable<Android.Views.View> Shown() => open ? base.Shown() : base.Shown().Take(1);

@@ -32,15 +32,15 @@ namespace FGO_Helper.Tests
             Run("type editText 3");
             Run("type editText1 5");
             Run("click button");
-            Assert.Contains("+-- dialog: Result\n|   Your " + kind + ": 3/5\n|   \n|   You need to wait " + 2 * minutesAPoint + " minutes or at " + DateTime.Now.AddMinutes(2 * minutesAPoint).ToString("hh:mm tt"), Screen);
+            AssertShownNowOrAMinuteAgo(m => "+-- dialog: Result\n|   Your " + kind + ": 3/5\n|   \n|   You need to wait " + 2 * minutesAPoint + " minutes or at " + DateTime.Now.AddMinutes(2 * minutesAPoint + m).ToString("hh:mm tt"));
             Run("button OK");
 
             Run("click button1");
             Assert.Contains("+-- dialog: Set Alarm", Screen);
             Assert.Contains("Set alarm " + 2 * minutesAPoint + " minutes from now?", Screen);
             RunClosingAds("button Set Alarm");
-            Assert.Contains("+-- dialog: Notice\n|   Alarm set " + 2 * minutesAPoint + " minutes from now\n|   \n|   " + Clock(2 * minutesAPoint), Screen);
-            Assert.Contains("textView2 \"Next Alarm:\n    " + Clock(2 * minutesAPoint) + "\n    \n    " + kind + " will be fully recovered within " + 2 * minutesAPoint + " minutes\"", Screen);
+            AssertShownNowOrAMinuteAgo(m => "+-- dialog: Notice\n|   Alarm set " + 2 * minutesAPoint + " minutes from now\n|   \n|   " + Clock(2 * minutesAPoint + m));
+            AssertShownNowOrAMinuteAgo(m => "textView2 \"Next Alarm:\n    " + Clock(2 * minutesAPoint + m) + "\n    \n    " + kind + " will be fully recovered within " + 2 * minutesAPoint + " minutes\"");
             var alarm = Assert.Single(Device.Alarms);
             Assert.Equal(code, alarm.operation.RequestCode);
             Assert.InRange((alarm.at - DateTimeOffset.Now).TotalMinutes, 2 * minutesAPoint - 1, 2 * minutesAPoint);

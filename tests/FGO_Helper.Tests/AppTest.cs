@@ -88,6 +88,9 @@ namespace FGO_Helper.Tests
             return Device.Interstitial != null ? Run("close-ad") : Screen;
         }
 
+        /// <summary>The screen shows the text as of now or as of a minute ago: the clock may have turned meanwhile.</summary>
+        protected void AssertShownNowOrAMinuteAgo(Func<int, string> text) => Assert.True(Screen.Contains(text(0)) || Screen.Contains(text(-1)), Screen);
+
         protected static string LastIntent => Device.Started.Last().Action.Replace("android.intent.action.", "") + " " + Device.Started.Last().Data;
 
         protected static int Pref(string file, string key) => Application.Context.GetSharedPreferences(file, 0).GetInt(key, 0);

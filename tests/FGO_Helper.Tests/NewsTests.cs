@@ -11,17 +11,16 @@ namespace FGO_Helper.Tests
 {
     public class NewsTests : AppTest
     {
-        static string Time(string zone, int hours) => zone + ": " + DateTime.UtcNow.AddHours(hours).ToString("dddd, MMMM dd ' | ' hh:mm tt", CultureInfo.InvariantCulture);
+        static string Time(string zone, int hours, int minutes) => zone + ": " + DateTime.UtcNow.AddHours(hours).AddMinutes(minutes).ToString("dddd, MMMM dd ' | ' hh:mm tt", CultureInfo.InvariantCulture);
 
-        static Intent LastIntent => Device.Started.Last();
+        static Intent LastStarted => Device.Started.Last();
         static string Shared(Intent chooser) => ((Intent)chooser.Extras[Intent.ExtraIntent]).GetStringExtra(Intent.ExtraText);
 
         [Fact]
         public void NewsNaListsEachCategoryAndOpensOrSharesARow()
         {
-            string utc = Time("UTC", 0), pdt = Time("PDT", -7);
             Start();
-            Assert.Contains("tvTime \"" + utc + "\n    " + pdt + "\"", Screen);
+            AssertShownNowOrAMinuteAgo(m => "tvTime \"" + Time("UTC", 0, m) + "\n    " + Time("PDT", -7, m) + "\"");
 
             Assert.Contains("[0] scriptIDList=Scheduled Maintenance Notice  scriptNameList=2026-12-12", Run("click btnMaintenance"));
             Assert.Contains("[0] scriptIDList=Ver. 2.60.0 Update Details", Run("click btnUpdates"));
@@ -30,27 +29,26 @@ namespace FGO_Helper.Tests
 
             Run("item myList 0");
             Run("button Share");
-            Assert.Equal(Intent.ActionChooser, LastIntent.Action);
-            Assert.Equal(Server.Url + "/trouble/20261209/", Shared(LastIntent));
+            Assert.Equal(Intent.ActionChooser, LastStarted.Action);
+            Assert.Equal(Server.Url + "/trouble/20261209/", Shared(LastStarted));
             Run("item myList 0");
             Run("button Open");
-            Assert.Equal(Intent.ActionView + " " + Server.Url + "/trouble/20261209/", LastIntent.Action + " " + LastIntent.Data);
+            Assert.Equal(Intent.ActionView + " " + Server.Url + "/trouble/20261209/", LastStarted.Action + " " + LastStarted.Data);
 
             Run("click btnFacebook");
             Run("button No");
             Assert.Equal(2, Device.Started.Count);
             Run("click btnFacebook");
             Run("button Yes");
-            Assert.Equal("https://www.facebook.com/FateGO.USA/", LastIntent.Data.ToString());
+            Assert.Equal("https://www.facebook.com/FateGO.USA/", LastStarted.Data.ToString());
         }
 
         [Fact]
         public void NewsJpListsEachCategoryWithLongTitlesCutAndOpensAfterTheAd()
         {
-            string jst = Time("JST", 9);
             Start();
             Run("drawer News (JP)");
-            Assert.Contains("tvTime \"" + jst + "\"", Screen);
+            AssertShownNowOrAMinuteAgo(m => "tvTime \"" + Time("JST", 9, m) + "\"");
             Assert.Contains("[1] scriptIDList=Limited Time Summoning Campaign featuring the newe...  scriptNameList=2026-12-08", Screen);
             Assert.Contains("[0] scriptIDList=Scheduled Maintenance on December 12", Run("click btnMaintenance"));
             Assert.Contains("[0] scriptIDList=Version 2.60.0 Update", Run("click btnUpdates"));
@@ -58,12 +56,12 @@ namespace FGO_Helper.Tests
 
             Run("item lvNews 0");
             Run("button Share");
-            Assert.Equal("http://127.0.0.1:5080/jp/trouble/12", Shared(LastIntent));
+            Assert.Equal("http://127.0.0.1:5080/jp/trouble/12", Shared(LastStarted));
             Run("item lvNews 0");
             Assert.Contains("*** interstitial ad is showing", Run("button Open"));
             Assert.Single(Device.Started);
             Run("close-ad");
-            Assert.Equal("http://127.0.0.1:5080/jp/trouble/12", LastIntent.Data.ToString());
+            Assert.Equal("http://127.0.0.1:5080/jp/trouble/12", LastStarted.Data.ToString());
         }
 
         [Fact]
