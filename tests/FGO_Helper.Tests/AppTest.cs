@@ -91,6 +91,18 @@ namespace FGO_Helper.Tests
         /// <summary>The screen shows the text as of now or as of a minute ago: the clock may have turned meanwhile.</summary>
         protected void AssertShownNowOrAMinuteAgo(Func<int, string> text) => Assert.True(Screen.Contains(text(0)) || Screen.Contains(text(-1)), Screen);
 
+        /// <summary>Opens each "source|address end" of the first row's More Info and checks the address opened.</summary>
+        protected void AssertMoreInfo(string list, params string[] links)
+        {
+            foreach (var link in links)
+            {
+                RunClosingAds("item " + list + " 0");
+                RunClosingAds("button More Info");
+                RunClosingAds("button " + link.Split('|')[0]);
+                Assert.EndsWith(link.Split('|')[1], LastIntent);
+            }
+        }
+
         protected static string LastIntent => Device.Started.Last().Action.Replace("android.intent.action.", "") + " " + Device.Started.Last().Data;
 
         protected static int Pref(string file, string key) => Application.Context.GetSharedPreferences(file, 0).GetInt(key, 0);

@@ -28,13 +28,7 @@ namespace FGO_Helper.Tests
             Assert.Contains("lvCraftEssenceSearch [list, 0 rows]", Screen);
 
             RunClosingAds("select spinnerCraftEssenceSearchType All");
-            foreach (var link in new[] { "Wikia|fategrandorder.wikia.com/wiki/Azoth_Blade", "GamePress|https://grandorder.gamepress.gg/craft-essences/Azoth-Blade", "Cirnopedia|craft_essence_profile.php?essence=0009" })
-            {
-                RunClosingAds("item lvCraftEssenceSearch 0");
-                RunClosingAds("button More Info");
-                RunClosingAds("button " + link.Split('|')[0]);
-                Assert.EndsWith(link.Split('|')[1], LastIntent);
-            }
+            AssertMoreInfo("lvCraftEssenceSearch", "Wikia|fategrandorder.wikia.com/wiki/Azoth_Blade", "GamePress|https://grandorder.gamepress.gg/craft-essences/Azoth-Blade", "Cirnopedia|craft_essence_profile.php?essence=0009");
         }
 
         [Fact]

@@ -40,14 +40,8 @@ namespace FGO_Helper.Tests
             Assert.Contains("servantList [list, 0 rows]", Screen);
             Assert.Equal("", Android.App.Application.Context.GetSharedPreferences("ServantFavorite", 0).GetString("list", null));
 
-            RunClosingAds("select spClass Archer");
-            foreach (var link in new[] { "Wikia|fategrandorder.wikia.com/wiki/EMIYA", "GamePress|https://grandorder.gamepress.gg/servant/EMIYA", "Cirnopedia|fate-go.cirnopedia.org/servant_profile.php?servant=011" })
-            {
-                RunClosingAds("item servantList 0");
-                RunClosingAds("button More Info");
-                RunClosingAds("button " + link.Split('|')[0]);
-                Assert.EndsWith(link.Split('|')[1], LastIntent);
-            }
+            RunClosingAds("select spClass Saber");
+            AssertMoreInfo("servantList", "Wikia|fategrandorder.wikia.com/wiki/Artoria_Pendragon", "GamePress|https://grandorder.gamepress.gg/servant/Altria-Pendragon", "Cirnopedia|fate-go.cirnopedia.org/servant_profile.php?servant=002");
         }
 
         [Fact]
