@@ -83,7 +83,6 @@ namespace Android.App
         public Bundle Arguments { get; set; }
         public View View { get; internal set; }
         public bool IsAdded => Activity != null;
-        public bool IsHidden => Hidden;
         public bool IsVisible => IsAdded && !Hidden && View != null && View.Visibility == ViewStates.Visible;
         public FragmentManager FragmentManager => Manager;
 

@@ -217,7 +217,6 @@ namespace Android.Net
         readonly string text;
         Uri(string text) { this.text = text; }
         public static Uri Parse(string uriString) => new Uri(uriString ?? throw new ArgumentNullException(nameof(uriString)));
-        public string Scheme => text.Contains(':') ? text.Substring(0, text.IndexOf(':')) : null;
         public override string ToString() => text;
     }
 

@@ -313,8 +313,9 @@ namespace StandIn
         {
             if (view == null || view.Visibility != ViewStates.Visible) return;
             string name = view.Id != 0 ? Resources.IdName(view.Id) : null;
-            string desc = view.Describe() + (view.Enabled ? "" : " (disabled)");
-            bool line = view.Describe() != null || !view.Enabled || (name != null && view.Shown().Any(c => c.Visibility == ViewStates.Visible));
+            string described = view.Describe();
+            string desc = described + (view.Enabled ? "" : " (disabled)");
+            bool line = described != null || !view.Enabled || (name != null && view.Shown().Any(c => c.Visibility == ViewStates.Visible));
             if (line) sb.AppendLine(Indent(((name ?? "") + " " + desc).TrimEnd(), indent));
             if (view is ListView list)
             {
