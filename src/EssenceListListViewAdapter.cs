@@ -68,7 +68,11 @@ namespace FGO_Helper
             }
             else
             {
-                // Looks up the Blank drawable by name at runtime; a missing resource throws here.
+                // A load still pending for the recycled row is cancelled, so it cannot overwrite
+                // the blank. Looks up the Blank drawable by name at runtime; a missing resource
+                // throws here.
+                Picasso.With(Application.Context).CancelRequest(tvImage);
+                Picasso.With(Application.Context).CancelRequest(tvImageFrame);
                 tvImage.SetImageResource((int)typeof(Resource.Drawable).GetField("Blank").GetValue(null));
                 tvImageFrame.SetImageResource((int)typeof(Resource.Drawable).GetField("Blank").GetValue(null));
                 // Invisible rather than Gone keeps the row layout at the same size.

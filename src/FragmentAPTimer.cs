@@ -173,9 +173,9 @@ namespace FGO_Helper
         {
             ISharedPreferences sm = Application.Context.GetSharedPreferences("MyAlarm", FileCreationMode.Private);
             ISharedPreferencesEditor edSm = sm.Edit();
-            // Stored with the current culture's default format, and read back by DateTime.Parse
-            // with the same culture.
-            edSm.PutString("alarmTimeAP", dateVal.ToString());
+            // Stored in the invariant culture's format, and read back with the same culture, so a
+            // change of the device's language or region keeps the date.
+            edSm.PutString("alarmTimeAP", dateVal.ToString(CultureInfo.InvariantCulture));
             edSm.Commit();
 
             TimeSpan TS = Convert.ToDateTime(dateVal).Subtract(DateTime.Now);
@@ -189,8 +189,10 @@ namespace FGO_Helper
             ISharedPreferences sm = Application.Context.GetSharedPreferences("MyAlarm", FileCreationMode.Private);
             // With no saved value, a time ten years back is used, so the past branch shows "Alarm
             // is not set".
-            string strDateTime = sm.GetString("alarmTimeAP", DateTime.Now.AddYears(-10).ToString());
-            DateTime dateTime = DateTime.Parse(strDateTime);
+            string strDateTime = sm.GetString("alarmTimeAP", DateTime.Now.AddYears(-10).ToString(CultureInfo.InvariantCulture));
+            // A value that does not parse, such as one saved in another culture's format, gives
+            // DateTime.MinValue, which also reads as not set.
+            DateTime.TryParse(strDateTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dateTime);
 
             TimeSpan TS = dateTime.Subtract(DateTime.Now);
             int diff = Convert.ToInt32(TS.TotalMinutes);

@@ -174,7 +174,7 @@ namespace FGO_Helper
             ISharedPreferencesEditor edSm = sm.Edit();
             // Shares the MyAlarm file with the AP timer, so the separate key alarmTimeBP is what
             // keeps the two apart.
-            edSm.PutString("alarmTimeBP", dateVal.ToString());
+            edSm.PutString("alarmTimeBP", dateVal.ToString(CultureInfo.InvariantCulture));
             edSm.Commit();
 
             TimeSpan TS = Convert.ToDateTime(dateVal).Subtract(DateTime.Now);
@@ -187,8 +187,10 @@ namespace FGO_Helper
             ISharedPreferences sm = Application.Context.GetSharedPreferences("MyAlarm", FileCreationMode.Private);
             // With no saved value, a time ten years back is used, so the alarm is reported as not
             // set.
-            string strDateTime = sm.GetString("alarmTimeBP", DateTime.Now.AddYears(-10).ToString());
-            DateTime dateTime = DateTime.Parse(strDateTime);
+            string strDateTime = sm.GetString("alarmTimeBP", DateTime.Now.AddYears(-10).ToString(CultureInfo.InvariantCulture));
+            // A value that does not parse, such as one saved in another culture's format, gives
+            // DateTime.MinValue, which also reads as not set.
+            DateTime.TryParse(strDateTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dateTime);
 
             TimeSpan TS = dateTime.Subtract(DateTime.Now);
             int diff = Convert.ToInt32(TS.TotalMinutes);

@@ -119,9 +119,9 @@ namespace FGO_Helper
             try
             {
 
-                // If the download failed or was cancelled, reading e.Result throws. The empty
-                // catch then swallows it, so the search box, button and spinners stay disabled and
-                // the list stays empty until the fragment is created again.
+                // If the download failed or was cancelled, reading e.Result throws. The catch
+                // then says so, and the search box, button and spinners stay disabled and the
+                // list stays empty until the fragment is created again.
                 string jsonSheet = Encoding.UTF8.GetString(e.Result);
 
                 sheetToJSONClass t = JsonConvert.DeserializeObject<sheetToJSONClass>(jsonSheet);
@@ -181,7 +181,7 @@ namespace FGO_Helper
                 spSort.Enabled = true;
                 spType.Enabled = true;
             }
-            catch (Exception) { }
+            catch (Exception) { MyHelperClass.msgBoxLong("Error Getting Craft Essence Data"); }
         }
 
         private void addBlankItem()
@@ -227,11 +227,11 @@ namespace FGO_Helper
         private bool isCEFavorite(string CEID)
         {
             // Favorites are kept as one string of "id<ID>;" entries under the key "list", for
-            // example "id12;id40;".
+            // example "id12;id40;". The whole entry is matched, so ID 1 does not match "id12;".
             ISharedPreferences prefs = Android.App.Application.Context.GetSharedPreferences("CEFavorite", FileCreationMode.Private);
             string tempString = prefs.GetString("list", "");
 
-            if (tempString.Contains("id" + CEID))
+            if (tempString.Contains("id" + CEID + ";"))
             {
                 return true;
             }
@@ -384,7 +384,7 @@ namespace FGO_Helper
                     {
                         myEssenceList.Sort(delegate (EssenceListClass a, EssenceListClass b)
                         {
-                            return a.essenceID.CompareTo(b.essenceID);
+                            return MyHelperClass.giveAdditionalZero(a.essenceID, 8).CompareTo(MyHelperClass.giveAdditionalZero(b.essenceID, 8));
                         });
                         break;
                     }
@@ -557,7 +557,7 @@ namespace FGO_Helper
 
                         alertDialogOther.SetPositiveButton("Cirnopedia", async delegate
                         {
-                            alertDialog.Dispose();
+                            alertDialogOther.Dispose();
                             // increment the interstitial ad count, and wait for its completion
                             MyHelperClass.interstitialAdIncrement(FragmentManager);
                             await MyHelperClass.waitInterstititalAdsFinished(FragmentManager);

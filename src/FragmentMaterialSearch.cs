@@ -141,7 +141,8 @@ namespace FGO_Helper
 				{
 					tMName = row.Name;
 					// Each R column holds one location as "area;quest;AP;drop rate". A value with
-					// fewer than four parts throws, and the shared catch drops the whole load.
+					// fewer than four parts throws, and the shared catch drops the whole load and
+					// says so.
 					string[] tMAreaTemp = row.R1.Split(';');
 					string[] tMQuestTemp = row.R2.Split(';');
 					string[] tMAPUsedTemp = row.R3.Split(';');
@@ -201,6 +202,7 @@ namespace FGO_Helper
 			}
 			catch (System.Exception)
 			{
+				MyHelperClass.msgBoxLong("Error Getting Material Data");
 			}
 		}
 

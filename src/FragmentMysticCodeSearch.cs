@@ -115,10 +115,9 @@ namespace FGO_Helper
 					bool found = false;
 					for (int i = 0; i < MCNameOnce.Count; i++)
 					{
-						// The match is a substring match, so a name contained in an earlier
-						// outfit's name is treated as a duplicate. Its images are not stored and
-						// it gets no spinner entry.
-						if (MCNameOnce[i].Contains(row.Name)) { found = true; }
+						// Only the same name is a duplicate: its images are stored once and it gets
+						// one spinner entry.
+						if (MCNameOnce[i] == row.Name) { found = true; }
 					}
 
 					if (!found)
@@ -142,6 +141,7 @@ namespace FGO_Helper
 			}
 			catch (System.Exception)
 			{
+				MyHelperClass.msgBoxLong("Error Getting Mystic Code Data");
 			}
 		}
 

@@ -35,6 +35,11 @@ namespace FGO_Helper
 		/// </summary>
 		int loadNewsOnlyOnce = 0;
 
+		/// <summary>
+		/// Counts the loads, so that only the latest one fills the list.
+		/// </summary>
+		int newsLoads = 0;
+
 		public override void OnCreate(Android.OS.Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
@@ -103,8 +108,8 @@ namespace FGO_Helper
 		}
 
 		/// <summary>
-		/// async void: exceptions from the awaited download are not caught here. Offline calls just
-		/// leave the list cleared.
+		/// async void: a failed download is caught and reported here. Offline calls just leave the
+		/// list cleared.
 		/// </summary>
 		private async void loadNewsData(string newsType)
 		{
@@ -114,16 +119,28 @@ namespace FGO_Helper
 
 			if (myNewsList != null)
 				myNewsList.Clear();
+			// The shown list follows the clear, so no row of the old list can be tapped.
+			if (myAdapter != null)
+				myAdapter.NotifyDataSetChanged();
+			int thisLoad = ++newsLoads;
 
 			if (MyHelperClass.isOnline())
 			{
 				MyHelperClass.showProgressBar(pbLoading);
 
 				string url = MyHelperClass.newsSite + newsType;
-				HttpClient http = new HttpClient();
-				// Each call makes a new HttpClient. Fast repeated taps can run loads concurrently
-				// into the same list.
-				var response = await http.GetStringAsync(url);
+				using HttpClient http = new HttpClient();
+				// Each call makes a new HttpClient, disposed when the load ends. Fast repeated taps
+				// can run loads concurrently; one that a later tap overtook is dropped.
+				string response = null;
+				try { response = await http.GetStringAsync(url); } catch (Exception) { }
+				if (thisLoad != newsLoads) { return; }
+				if (response == null)
+				{
+					MyHelperClass.hideProgressBar(pbLoading);
+					MyHelperClass.msgBoxLong("Error Getting News Data");
+					return;
+				}
 				string html = response;
 
 				HtmlDocument htmlDocument = new HtmlDocument();
@@ -149,7 +166,7 @@ namespace FGO_Helper
 							// skipped, but the error message shows once per bad item.
 							string tempURL = MyHelperClass.newsSite + item2.ChildNodes["a"].Attributes["href"].Value;
 							string tempDate = item2.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "date").InnerText;
-							string tempTitle = item2.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "title").InnerText;
+							string tempTitle = MyHelperClass.htmlDecode(item2.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "title").InnerText);
 
 							myNewsList.Add(new NewsClass
 							{

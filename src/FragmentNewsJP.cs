@@ -90,8 +90,8 @@ namespace FGO_Helper
                 mUrl = new Uri(myUrl);
 
                 // The completion handler is attached after the download starts and each call
-                // creates a new WebClient; the list is repopulated by whichever handler fires, so
-                // rapid category switches can interleave results.
+                // creates a new WebClient; only the latest one repopulates the list, so a late
+                // answer to an earlier category is dropped.
                 clientNews.DownloadDataAsync(mUrl);
                 clientNews.DownloadDataCompleted += ClientNews_DownloadDataCompleted;
             }            
@@ -99,6 +99,11 @@ namespace FGO_Helper
 
         private void ClientNews_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
+            if (sender != clientNews)
+            {
+                return;
+            }
             MyHelperClass.hideProgressBar(pbLoading);
             if (myNewsList != null)
             {
@@ -107,7 +112,7 @@ namespace FGO_Helper
             try
             {
                 // e.Result throws if the download failed or was cancelled; the catch below then
-                // leaves the list cleared and the progress bar hidden.
+                // shows the cleared list and says so.
                 var rawJSON = UTF8Encoding.UTF8.GetString(e.Result);
                 var sheetToJSON = JsonConvert.DeserializeObject<sheetToJSONClass>(rawJSON);
                 foreach (var row in sheetToJSON.rows)
@@ -132,7 +137,8 @@ namespace FGO_Helper
             }
             catch (Exception)
             {
-               
+                MyHelperClass.msgBoxLong("Error Getting News Data");
+                updateList();
             }            
         }
 

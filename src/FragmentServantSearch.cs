@@ -207,7 +207,7 @@ namespace FGO_Helper
         /// Runs when the download finishes. It parses the JSON rows into the column lists, builds
         /// the displayed list, and on the first success fills the class spinner and enables the
         /// controls. Any failure, including a failed download where reading e.Result throws, ends
-        /// in the empty catch, so the controls stay disabled.
+        /// in the catch, which says so; the controls stay disabled.
         /// </summary>
         void ClientServant_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
         {
@@ -356,7 +356,7 @@ namespace FGO_Helper
             }
             catch(System.Exception)
             {
-
+                MyHelperClass.msgBoxLong("Error Getting Servant Data");
             }
             
         }
@@ -428,13 +428,14 @@ namespace FGO_Helper
         /// <summary>
         /// Favourites are stored in the "ServantFavorite" preferences under "list" as one string of
         /// "id&lt;servantID&gt;;" entries. For example, favouriting IDs 5 and 12 gives "id5;id12;".
-        /// The check is a substring test on "id" + ID.
+        /// The check is a substring test on the whole entry, "id" + ID + ";", so 1 does not match
+        /// "id12;".
         /// </summary>
         bool isServantFavorite(string servantID)
         {
             ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", 0);
             string ServantList = settings.GetString("list", "");
-            if (ServantList.Contains("id" + servantID))
+            if (ServantList.Contains("id" + servantID + ";"))
             {
                 return true;
             }
@@ -668,7 +669,7 @@ namespace FGO_Helper
 
         /// <summary>
         /// Drops rows with an empty US name, then sorts by the option at spSort's position. All
-        /// keys are compared as strings, so numbers order by text, not by value.
+        /// keys are compared as strings; IDs are padded first, so they order by value.
         /// </summary>
         void checkSort()
         {
@@ -677,12 +678,13 @@ namespace FGO_Helper
                 if(myServantList[ctr].servantNameUS == "")
                 {
                     myServantList.RemoveAt(ctr);
+                    ctr--;
                 }
             }
             string giveSortType = sortList[spSort.SelectedItemPosition];
             if (giveSortType == "ID")
             {
-                myServantList.Sort((a, b) => a.servantId.CompareTo(b.servantId));
+                myServantList.Sort((a, b) => MyHelperClass.giveAdditionalZero(a.servantId, 8).CompareTo(MyHelperClass.giveAdditionalZero(b.servantId, 8)));
             }
             else if (giveSortType == "Name")
             {
@@ -950,7 +952,7 @@ namespace FGO_Helper
                         });
 
                         alertDialogOther.SetPositiveButton("Cirnopedia", async (ie, v) => {
-                            alertDialog.Dispose();
+                            alertDialogOther.Dispose();
                             MyHelperClass.interstitialAdIncrement(FragmentManager);
 
                             await MyHelperClass.waitInterstititalAdsFinished(FragmentManager);
@@ -974,7 +976,7 @@ namespace FGO_Helper
             }
             catch (System.Exception)
             {
-
+                MyHelperClass.msgBoxLong("Error Getting Servant Data");
             }
         }
 

@@ -88,30 +88,35 @@ namespace FGO_Helper {
         }
 
         private void showAdsFragment() {
-            fragAdMob = new FragmentAdMob();
+            fragAdMob = FragmentManager.FindFragmentByTag("FragmentAdMob") as FragmentAdMob ?? new FragmentAdMob();
 
             trans = FragmentManager.BeginTransaction();
-            trans.Add(Resource.Id.containerLayoutAdMob, fragAdMob, "FragmentAdMob");
+            if (!fragAdMob.IsAdded) {
+                trans.Add(Resource.Id.containerLayoutAdMob, fragAdMob, "FragmentAdMob");
+            }
             trans.Commit();
         }
 
         /// <summary>
         /// All pages are created here, but only News is added. The others are added lazily on their
-        /// first show, which is why every show method checks IsAdded.
+        /// first show, which is why every show method checks IsAdded. A page that the fragment
+        /// manager restored from saved state is taken over instead of created.
         /// </summary>
         private void initializeFragment() {
-            fragNews = new FragmentNews();
-            fragNewsJP = new FragmentNewsJP();
-            fragServantSearch = new FragmentServantSearch();
-            fragCraftEssenceSearch = new FragmentCraftEssenceSearch();
-            fragAPTimer = new FragmentAPTimer();
-            fragBPTimer = new FragmentBPTimer();
-            fragSettings = new FragmentSettings();
-            fragMaterialSearch = new FragmentMaterialSearch();
-            fragMysticCodeSearch = new FragmentMysticCodeSearch();
+            fragNews = FragmentManager.FindFragmentByTag("FragmentNews") as FragmentNews ?? new FragmentNews();
+            fragNewsJP = FragmentManager.FindFragmentByTag("FragmentNewsJP") as FragmentNewsJP ?? new FragmentNewsJP();
+            fragServantSearch = FragmentManager.FindFragmentByTag("FragmentServantSearch") as FragmentServantSearch ?? new FragmentServantSearch();
+            fragCraftEssenceSearch = FragmentManager.FindFragmentByTag("FragmentCraftEssenceSearch") as FragmentCraftEssenceSearch ?? new FragmentCraftEssenceSearch();
+            fragAPTimer = FragmentManager.FindFragmentByTag("FragmentAPTimer") as FragmentAPTimer ?? new FragmentAPTimer();
+            fragBPTimer = FragmentManager.FindFragmentByTag("FragmentBPTimer") as FragmentBPTimer ?? new FragmentBPTimer();
+            fragSettings = FragmentManager.FindFragmentByTag("FragmentSettings") as FragmentSettings ?? new FragmentSettings();
+            fragMaterialSearch = FragmentManager.FindFragmentByTag("FragmentMaterialSearch") as FragmentMaterialSearch ?? new FragmentMaterialSearch();
+            fragMysticCodeSearch = FragmentManager.FindFragmentByTag("FragmentMysticCodeSearch") as FragmentMysticCodeSearch ?? new FragmentMysticCodeSearch();
 
             trans = FragmentManager.BeginTransaction();
-            trans.Add(Resource.Id.baseLayoutFragmentNews, fragNews, "FragmentNews");
+            if (!fragNews.IsAdded) {
+                trans.Add(Resource.Id.baseLayoutFragmentNews, fragNews, "FragmentNews");
+            }
             trans.Commit();
         }
 

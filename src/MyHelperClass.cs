@@ -54,15 +54,18 @@ namespace FGO_Helper
             try
             {
                 intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + Application.Context.PackageName));
+                // NewTask is required because the activity is started from the application context,
+                // not from an activity.
+                intent.AddFlags(ActivityFlags.NewTask);
+                Application.Context.StartActivity(intent);
             }
             catch (ActivityNotFoundException)
             {
+                // No store app: the store page opens in the browser instead.
                 intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("http://play.google.com/store/apps/details?id=" + Application.Context.PackageName));
+                intent.AddFlags(ActivityFlags.NewTask);
+                Application.Context.StartActivity(intent);
             }
-            // NewTask is required because the activity is started from the application context,
-            // not from an activity.
-            intent.AddFlags(ActivityFlags.NewTask);
-            Application.Context.StartActivity(intent);
         }
 
         //Share the App

@@ -34,6 +34,14 @@ namespace FGO_Helper
 
                 //get notification manager
                 notificationManager = appContext.GetSystemService(Context.NotificationService) as NotificationManager;
+
+                // From Android O onward, a notification needs a channel: the same one that
+                // showNotificationRunActivity uses.
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+                {
+                    notificationManager.CreateNotificationChannel(new NotificationChannel(appContext.PackageName, "FGOHelper Urgent", NotificationImportance.High));
+                    builder.SetChannelId(appContext.PackageName);
+                }
             }
             else
             {
@@ -110,8 +118,8 @@ namespace FGO_Helper
             }
             else
             {
-                // This path reuses the shared builder. On O and later it carries no channel ID
-                // unless the builder was created with one.
+                // This path reuses the shared builder, with the channel that showNotificationBasic
+                // gave it on O and later.
                 builder.SetContentIntent(pendingIntent);
                 builder.SetContentTitle(Title);
                 builder.SetContentText(Message);

@@ -38,12 +38,13 @@ namespace Android.App
         public MenuInflater MenuInflater => new MenuInflater();
         public virtual string Title => GetType().GetCustomAttributes(typeof(ActivityAttribute), false).Cast<ActivityAttribute>().FirstOrDefault()?.Label;
 
-        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        /// <summary>Restores the fragments that were added when the state was saved, as Android does.</summary>
+        protected virtual void OnCreate(Bundle savedInstanceState) { if (savedInstanceState != null) FragmentManager.Restore(savedInstanceState); }
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnDestroy() { }
-        protected virtual void OnSaveInstanceState(Bundle outState) { }
+        protected virtual void OnSaveInstanceState(Bundle outState) => FragmentManager.Save(outState);
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
@@ -62,6 +63,7 @@ namespace Android.App
         internal void PerformCreate(Bundle saved)
         {
             OnCreate(saved);
+            FragmentManager.CreateRestoredViews();
             OnCreateOptionsMenu(OptionsMenu);
             OnPostCreate(saved);
         }
@@ -102,6 +104,7 @@ namespace Android.App
     {
         readonly Activity activity;
         readonly List<Fragment> added = new List<Fragment>();
+        readonly List<Fragment> restored = new List<Fragment>();
 
         internal FragmentManager(Activity activity) { this.activity = activity; }
 
@@ -112,11 +115,21 @@ namespace Android.App
         internal void Add(Fragment f, int containerId, string tag)
         {
             if (f.IsAdded) throw new Java.Lang.IllegalStateException("Fragment already added: " + f.GetType().Name);
-            var container = activity.FindViewById<ViewGroup>(containerId)
-                ?? throw new ArgumentException("No view found for id " + Device.Resources.IdName(containerId) + " for fragment " + f.GetType().Name);
+            Attach(f, containerId, tag, null);
+            CreateView(f);
+        }
+
+        void Attach(Fragment f, int containerId, string tag, Bundle saved)
+        {
             f.Activity = activity; f.Manager = this; f.ContainerId = containerId; f.Tag = tag;
             added.Add(f);
-            f.OnCreate(null);
+            f.OnCreate(saved);
+        }
+
+        void CreateView(Fragment f)
+        {
+            var container = activity.FindViewById<ViewGroup>(f.ContainerId)
+                ?? throw new ArgumentException("No view found for id " + Device.Resources.IdName(f.ContainerId) + " for fragment " + f.GetType().Name);
             f.View = f.OnCreateView(LayoutInflater.From(activity), container, null);
             if (f.View != null)
             {
@@ -124,6 +137,27 @@ namespace Android.App
                 container.AddView(f.View);
             }
             if (activity.Resumed) { f.Started = true; f.OnResume(); }
+        }
+
+        /// <summary>Saved state: each added fragment's class, container, tag, arguments and hidden state.</summary>
+        internal void Save(Bundle outState) => outState.Fragments = added.Select(f => (f.GetType(), f.ContainerId, f.Tag, f.Arguments, f.Hidden)).ToList();
+
+        /// <summary>New instances of the saved fragments, created at once; their views follow once the activity has its content.</summary>
+        internal void Restore(Bundle saved)
+        {
+            foreach (var (type, containerId, tag, arguments, hidden) in saved.Fragments ?? new List<(Type, int, string, Bundle, bool)>())
+            {
+                var f = (Fragment)Activator.CreateInstance(type);
+                f.Arguments = arguments; f.Hidden = hidden;
+                Attach(f, containerId, tag, saved);
+                restored.Add(f);
+            }
+        }
+
+        internal void CreateRestoredViews()
+        {
+            restored.ForEach(CreateView);
+            restored.Clear();
         }
 
         internal void Remove(Fragment f)

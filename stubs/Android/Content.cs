@@ -195,6 +195,7 @@ namespace Android.OS
     public class Bundle : Java.Lang.Object
     {
         readonly Dictionary<string, string> strings = new Dictionary<string, string>();
+        internal List<(Type type, int containerId, string tag, Bundle arguments, bool hidden)> Fragments;
         public void PutString(string key, string value) { strings[key] = value; }
         public string GetString(string key) => strings.TryGetValue(key, out var v) ? v : null;
         public string GetString(string key, string defaultValue) => strings.TryGetValue(key, out var v) && v != null ? v : defaultValue;

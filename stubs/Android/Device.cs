@@ -36,6 +36,8 @@ namespace StandIn
         public static AppResources Resources { get; private set; }
         public static string DataDir { get; private set; }
         public static bool Online = true;
+        /// <summary>Whether a store app is installed to open market: addresses; tests may take it away.</summary>
+        public static bool StoreApp = true;
         public static Exception Crashed { get; private set; }
         public static InterstitialAd Interstitial;
 
@@ -74,7 +76,7 @@ namespace StandIn
             {
                 Activities.Clear(); Dialogs.Clear(); Notifications.Clear(); Channels.Clear(); Alarms.Clear();
                 Started.Clear(); Events.Clear(); shownEvents = 0;
-                Online = true; Crashed = null; Interstitial = null;
+                Online = true; StoreApp = true; Crashed = null; Interstitial = null;
                 DataDir = Path.GetFullPath(dataDir);
                 Resources = new AppResources(installed = app);
                 Package = Resources.Package();
@@ -127,6 +129,7 @@ namespace StandIn
         internal static void StartActivity(Context from, Intent intent)
         {
             if (intent.Component != null && typeof(Activity).IsAssignableFrom(intent.Component)) { Loop.Enqueue(() => Launch(intent.Component, null)); return; }
+            if (!StoreApp && intent.Data?.ToString().StartsWith("market:") == true) throw new ActivityNotFoundException();
             Started.Add(intent);
             Log("intent: " + intent);
         }

@@ -1,5 +1,6 @@
 // Stand-in for Square's Picasso: With(context).Load(url).Into(imageView) downloads the URL off the
-// main loop and sets the image on it when it arrives; a newer request for the same view wins.
+// main loop and sets the image on it when it arrives; a newer request for the same view wins, and
+// CancelRequest drops a pending one.
 using System;
 using System.Net.Http;
 using Android.Content;
@@ -13,6 +14,9 @@ namespace Square.Picasso
         static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
         public static Picasso With(Context context) => new Picasso();
+
+        /// <summary>A load still pending for the view no longer sets its image.</summary>
+        public void CancelRequest(ImageView view) => view.Request = null;
 
         public RequestCreator Load(string path)
         {

@@ -83,7 +83,7 @@ namespace Android.Widget
         /// <summary>The drawable name or the loaded URL that the view shows.</summary>
         public string Source { get; internal set; }
 
-        public void SetImageResource(int resId) { Request = null; Source = "@drawable/" + Device.Resources.DrawableName(resId); }
+        public void SetImageResource(int resId) { Source = "@drawable/" + Device.Resources.DrawableName(resId); }
 
         internal override string Describe() => "<image " + (Source ?? "none") + ">";
 

@@ -78,11 +78,19 @@ namespace FGO_Helper.Tests
         public void SavedAlarmsAreScheduledAgainAndKeptApart()
         {
             Start();
-            SetAlarm("AP Alarm", "100", "120");
-            SetAlarm("BP Alarm", "4", "5");
-            SetAlarm("AP Alarm", "110", "120");
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("fa-IR");
+            try
+            {
+                SetAlarm("AP Alarm", "100", "120");
+                SetAlarm("BP Alarm", "4", "5");
+                SetAlarm("AP Alarm", "110", "120");
+            }
+            finally { CultureInfo.DefaultThreadCurrentCulture = null; }
             Assert.Equal(new[] { 0, 1 }, Device.Alarms.Select(a => a.operation.RequestCode).OrderBy(c => c).ToArray());
             Assert.InRange((Device.Alarms.Single(a => a.operation.RequestCode == 0).at - DateTimeOffset.Now).TotalMinutes, 49, 50);
+            Assert.Contains("AP will be fully recovered within 50 minutes", RunClosingAds("menu refreshItem"));
+            RunClosingAds("drawer BP Alarm");
+            Assert.Contains("BP will be fully recovered within 60 minutes", RunClosingAds("menu refreshItem"));
 
             Run("back");
             Run("back");

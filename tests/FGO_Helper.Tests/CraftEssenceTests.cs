@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using StandIn;
@@ -48,13 +50,33 @@ namespace FGO_Helper.Tests
         }
 
         [Fact]
-        public void OfflineLeavesTheControlsDisabled()
+        public void OfflineOrAFailedDownloadLeavesTheControlsDisabled()
         {
             Run("offline");
             Start();
             Run("drawer Craft Essence");
             Assert.Contains("etSearchCraftEssence [edit \"\" (hint: Craft essence name)] (disabled)\n    btnSearchCraftEssence [Search] (disabled)", Screen);
             Assert.Contains("lvCraftEssenceSearch [list, 0 rows]", Screen);
+
+            Run("online");
+            OwnData(dir => File.Delete(Path.Combine(dir, "sheets/SHEET_ID/CraftEssence.tsv")));
+            Assert.Contains("> toast: Error Getting Craft Essence Data", Run("menu refreshItem"));
+            Assert.Contains("btnSearchCraftEssence [Search] (disabled)", Screen);
+        }
+
+        [Fact]
+        public void FavoritesMatchWholeIds()
+        {
+            OwnData(dir =>
+            {
+                string sheet = Path.Combine(dir, "sheets/SHEET_ID/CraftEssence.tsv");
+                File.WriteAllText(sheet, File.ReadAllText(sheet).Replace("\n0040\t", "\n40\t").Replace("\n0009\t", "\n4\t"));
+            });
+            Start();
+            RunClosingAds("drawer Craft Essence");
+            RunClosingAds("item lvCraftEssenceSearch " + Array.IndexOf(Names(Screen), "Formal Craft"));
+            RunClosingAds("button Favorite");
+            Assert.Equal(new[] { "Formal Craft" }, Names(RunClosingAds("select spinnerCraftEssenceSearchType Favorites")));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Android.Widget;
@@ -56,6 +57,17 @@ namespace FGO_Helper.Tests
             RunClosingAds("select spMysticCode Chaldea Combat Uniform");
             Assert.Contains("[0] mcSkillName=Reinforce  mcSkillDescription=Increases party attack for 3 turns.  mcSkillLevel1=Level 1: 10%  mcSkillLevel10=Level 10: 20%", Screen);
             Assert.Contains("[2] mcSkillName=Gandr", Screen);
+        }
+
+        [Fact]
+        public void AnOutfitNamedWithinAnotherKeepsItsEntry()
+        {
+            OwnData(dir => File.AppendAllText(Path.Combine(dir, "sheets/YOUR_MYSTIC_CODE_SHEET_ID/MysticCode.tsv"), "Combat Uniform\tGandr\tStuns one enemy for 1 turn.\t1 turn\t1 turn\t" + Server.Url + "/img/mc_male.png\t" + Server.Url + "/img/mc_female.png\n"));
+            Start();
+            RunClosingAds("drawer Mystic Code");
+            RunClosingAds("select spMysticCode Combat Uniform");
+            Assert.Contains("spMysticCode [spinner \"Combat Uniform\" of: Mage's Association Uniform, Chaldea Combat Uniform, Combat Uniform]", Screen);
+            Assert.Contains("myList [list, 1 rows]\n        [0] mcSkillName=Gandr", Screen);
         }
 
         [Fact]

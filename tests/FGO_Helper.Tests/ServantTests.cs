@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -60,6 +61,22 @@ namespace FGO_Helper.Tests
             Assert.Equal(new[] { "Cu Chulainn (Caster)", "Cu Chulainn" }, Names(RunClosingAds("click btnSearch")));
             Run("type etSearch ");
             Assert.Equal(4, Names(RunClosingAds("click btnSearch")).Length);
+        }
+
+        [Fact]
+        public void FavoritesMatchWholeIdsAndRowsWithoutANameAreDropped()
+        {
+            OwnData(dir =>
+            {
+                string sheet = Path.Combine(dir, "sheets/YOUR_SHEET_ID/Servant.tsv");
+                File.WriteAllText(sheet, File.ReadAllText(sheet).Replace("\n011\t", "\n1\t").Replace("\n012\t", "\n12\t") + "098\n099\n");
+            });
+            Start();
+            RunClosingAds("drawer Servant");
+            Assert.Contains("servantList [list, 4 rows]", Screen);
+            RunClosingAds("item servantList " + Array.IndexOf(Names(Screen), "Cu Chulainn (Caster)"));
+            RunClosingAds("button Favorite");
+            Assert.Equal(new[] { "Cu Chulainn (Caster)" }, Names(RunClosingAds("select spClass Favorites")));
         }
 
         [Fact]

@@ -37,6 +37,9 @@ namespace FGO_Helper.Tests
             Run("drawer Rate this app");
             Assert.Equal(Store, LastIntent);
             Assert.Equal(6, Device.Started.Count);
+            Device.StoreApp = false;
+            Run("click btnRate");
+            Assert.Equal("VIEW http://play.google.com/store/apps/details?id=com.fgohelper.app", LastIntent);
             Run("drawer Exit");
             Assert.Null(Device.Top);
         }

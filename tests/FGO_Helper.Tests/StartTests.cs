@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Android.Views;
 using Android.Widget;
 using StandIn;
@@ -87,11 +88,16 @@ namespace FGO_Helper.Tests
         }
 
         [Fact]
-        public void RecreateKeepsTheOpenDrawerTitle()
+        public void RecreateKeepsTheOpenDrawerTitleAndTakesOverTheRestoredPages()
         {
             Start();
+            Run("drawer Servant");
             Run("drawer");
             Assert.StartsWith("=== Menu ===", Run("recreate"));
+            Assert.Equal(new[] { Resource.Id.baseLayoutFragmentServantSearch }, ShownPages());
+            Assert.Single(Regex.Matches(Screen, "adView"));
+            Run("drawer News (NA)");
+            Assert.Equal(new[] { Resource.Id.baseLayoutFragmentNews }, ShownPages());
         }
 
         [Fact]
