@@ -49,8 +49,8 @@ namespace FGO_Helper
                 row = LayoutInflater.From(mContext).Inflate(Resource.Layout.EssenceList_row, null, false);
             }
 
-            ImageView tvImage = row.FindViewById<ImageView>(Resource.Id.imageView);
-            ImageView tvImageFrame = row.FindViewById<ImageView>(Resource.Id.imageViewFrame);
+            ImageView ivImage = row.FindViewById<ImageView>(Resource.Id.imageView);
+            ImageView ivImageFrame = row.FindViewById<ImageView>(Resource.Id.imageViewFrame);
 
             TextView tvName = row.FindViewById<TextView>(Resource.Id.tvName);
             TextView tvRarity = row.FindViewById<TextView>(Resource.Id.tvRarity);
@@ -61,8 +61,8 @@ namespace FGO_Helper
             // row does not show stale pictures.
             if (mItems[position].essenceThumbnailImage != "")
             {
-                Picasso.With(Application.Context).Load(mItems[position].essenceThumbnailImage).Into(tvImage);
-                Picasso.With(Application.Context).Load(mItems[position].essenceThumbnailFrame).Into(tvImageFrame);
+                Picasso.With(Application.Context).Load(mItems[position].essenceThumbnailImage).Into(ivImage);
+                Picasso.With(Application.Context).Load(mItems[position].essenceThumbnailFrame).Into(ivImageFrame);
                 tvMaxAtk.Visibility = ViewStates.Visible;
                 tvMaxHP.Visibility = ViewStates.Visible;
             }
@@ -71,10 +71,10 @@ namespace FGO_Helper
                 // A load still pending for the recycled row is cancelled, so it cannot overwrite
                 // the blank. Looks up the Blank drawable by name at runtime; a missing resource
                 // throws here.
-                Picasso.With(Application.Context).CancelRequest(tvImage);
-                Picasso.With(Application.Context).CancelRequest(tvImageFrame);
-                tvImage.SetImageResource((int)typeof(Resource.Drawable).GetField("Blank").GetValue(null));
-                tvImageFrame.SetImageResource((int)typeof(Resource.Drawable).GetField("Blank").GetValue(null));
+                Picasso.With(Application.Context).CancelRequest(ivImage);
+                Picasso.With(Application.Context).CancelRequest(ivImageFrame);
+                ivImage.SetImageResource((int)typeof(Resource.Drawable).GetField("Blank").GetValue(null));
+                ivImageFrame.SetImageResource((int)typeof(Resource.Drawable).GetField("Blank").GetValue(null));
                 // Invisible rather than Gone keeps the row layout at the same size.
                 tvMaxAtk.Visibility = ViewStates.Invisible;
                 tvMaxHP.Visibility = ViewStates.Invisible;

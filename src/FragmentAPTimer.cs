@@ -96,9 +96,9 @@ namespace FGO_Helper
                 int recovertime = remaining * 5;
 
                 string str = "Your AP: {0}/{1}\n\nYou need to wait {2} minutes or at {3} for your AP to fully recover.\n";
-                string stringString = string.Format(str, currentAP.ToString(), maximumAP.ToString(), recovertime.ToString(), DateTime.Now.AddMinutes(recovertime).ToString("hh:mm tt"));
+                string message = string.Format(str, currentAP.ToString(), maximumAP.ToString(), recovertime.ToString(), DateTime.Now.AddMinutes(recovertime).ToString("hh:mm tt"));
 
-                MyHelperClass.alertDialogShow("Result", stringString, Activity);
+                MyHelperClass.alertDialogShow("Result", message, Activity);
             }
             else
             {
@@ -127,13 +127,13 @@ namespace FGO_Helper
                 int RecoverTime = remaining * 5;
 
                 string str = "Your AP: {0}/{1}\n\nYou need to wait {2} minutes or at {3} for your AP to fully recover.\n\nSet alarm {2} minutes from now?\n";
-                string stringString = string.Format(str, currentAP.ToString(), maximumAP.ToString(), RecoverTime.ToString(), DateTime.Now.AddMinutes(RecoverTime).ToString("hh:mm tt"));
+                string message = string.Format(str, currentAP.ToString(), maximumAP.ToString(), RecoverTime.ToString(), DateTime.Now.AddMinutes(RecoverTime).ToString("hh:mm tt"));
 
                 try
                 {
                     Android.App.AlertDialog.Builder alertDialog = new Android.App.AlertDialog.Builder(Activity);
                     alertDialog.SetTitle("Set Alarm");
-                    alertDialog.SetMessage(stringString);
+                    alertDialog.SetMessage(message);
                     // The negative button is labelled Set Alarm and the positive one Cancel, so
                     // the button roles are swapped.
                     alertDialog.SetNegativeButton("Set Alarm", (senderAlert, args) =>

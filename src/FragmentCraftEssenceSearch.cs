@@ -461,14 +461,14 @@ namespace FGO_Helper
             {
                 // Every URL is built up front, so the nested button handlers below only capture
                 // strings and do not read myEssenceList again.
-                string servantWikiaURL = "http://fategrandorder.wikia.com/wiki/" + myEssenceList[e.Position].essenceName.Replace(" ", "_");
-                string servantGamePressURL = "https://grandorder.gamepress.gg/craft-essences/" + convertToGamePressName(myEssenceList[e.Position].essenceName);
-                string servantCirnopediaURL = "http://fate-go.cirnopedia.org/craft_essence_profile.php?essence=" + myEssenceList[e.Position].essenceID;
+                string essenceWikiaURL = "http://fategrandorder.wikia.com/wiki/" + myEssenceList[e.Position].essenceName.Replace(" ", "_");
+                string essenceGamePressURL = "https://grandorder.gamepress.gg/craft-essences/" + convertToGamePressName(myEssenceList[e.Position].essenceName);
+                string essenceCirnopediaURL = "http://fate-go.cirnopedia.org/craft_essence_profile.php?essence=" + myEssenceList[e.Position].essenceID;
                 // The favorite state is read once when the dialog opens. The neutral button's
                 // label and its action both follow this snapshot.
                 bool isCEFav = isCEFavorite(myEssenceList[e.Position].essenceID);
                 // The zero padding added for sorting is removed here, so "01000" is shown as 1000.
-                string dt = "Cost \t\t\t: " + myEssenceList[e.Position].essenceCost + "\n" +
+                string essenceDetails = "Cost \t\t\t: " + myEssenceList[e.Position].essenceCost + "\n" +
                     "Max ATK\t: " + MyHelperClass.removeZeroInFront(myEssenceList[e.Position].essenceMaxATK) + "\n" +
                     "Max HP\t\t: " + MyHelperClass.removeZeroInFront(myEssenceList[e.Position].essenceMaxHP) + "\n\n" +
                     "Skill: \n\n" + myEssenceList[e.Position].essenceSkill;
@@ -483,7 +483,7 @@ namespace FGO_Helper
                 ImageView ivSkillIcon = InflateView.FindViewById<ImageView>(Resource.Id.ivIconSkill);
 
                 tvTitle.Text = myEssenceList[e.Position].essenceName + " (" + myEssenceList[e.Position].essenceRarity + ")";
-                tvSkillContent.Text = dt;
+                tvSkillContent.Text = essenceDetails;
 
                 Picasso.With(Android.App.Application.Context).Load(myEssenceList[e.Position].essenceImage).Into(ivSkillIcon);
 
@@ -538,7 +538,7 @@ namespace FGO_Helper
                             // so the ad is not covered by the other app.
                             await MyHelperClass.waitInterstititalAdsFinished(FragmentManager);
 
-                            var uri = Android.Net.Uri.Parse(servantWikiaURL);
+                            var uri = Android.Net.Uri.Parse(essenceWikiaURL);
                             var intent = new Intent(Intent.ActionView, uri);
                             StartActivity(intent);
                         });
@@ -550,7 +550,7 @@ namespace FGO_Helper
                             MyHelperClass.interstitialAdIncrement(FragmentManager);
                             await MyHelperClass.waitInterstititalAdsFinished(FragmentManager);
 
-                            var uri = Android.Net.Uri.Parse(servantGamePressURL);
+                            var uri = Android.Net.Uri.Parse(essenceGamePressURL);
                             var intent = new Intent(Intent.ActionView, uri);
                             StartActivity(intent);
                         });
@@ -562,7 +562,7 @@ namespace FGO_Helper
                             MyHelperClass.interstitialAdIncrement(FragmentManager);
                             await MyHelperClass.waitInterstititalAdsFinished(FragmentManager);
 
-                            var uri = Android.Net.Uri.Parse(servantCirnopediaURL);
+                            var uri = Android.Net.Uri.Parse(essenceCirnopediaURL);
                             var intent = new Intent(Intent.ActionView, uri);
                             StartActivity(intent);
                         });

@@ -25,7 +25,7 @@ namespace FGO_Helper
 		List<string> sortList;
 
 		Uri mUrl;
-		WebClient clientNews;
+		WebClient clientMaterial;
 
 		ListView myList;
 		List<MaterialListClass> myMaterialList;
@@ -109,17 +109,17 @@ namespace FGO_Helper
 			{
 				MyHelperClass.showProgressBar(pbLoading);
 
-				clientNews = new WebClient();
+				clientMaterial = new WebClient();
 				// The region argument picks the sheet tab, e.g. "NA" loads FGO_NA.
 				mUrl = new Uri(MyHelperClass.scriptHost + "/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_MATERIAL_SHEET_ID&sheetName=FGO_" + regParam);
-				clientNews.DownloadDataAsync(mUrl);
+				clientMaterial.DownloadDataAsync(mUrl);
 				// The handler is attached after the download starts. It still fires, because
 				// completion is raised later on the calling context.
-				clientNews.DownloadDataCompleted += ClientNews_DownloadDataCompleted;
+				clientMaterial.DownloadDataCompleted += ClientMaterial_DownloadDataCompleted;
 			}
 		}
 
-		void ClientNews_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
+		void ClientMaterial_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
 		{
 			MyHelperClass.hideProgressBar(pbLoading);
 
@@ -143,37 +143,37 @@ namespace FGO_Helper
 					// Each R column holds one location as "area;quest;AP;drop rate". A value with
 					// fewer than four parts throws, and the shared catch drops the whole load and
 					// says so.
-					string[] tMAreaTemp = row.R1.Split(';');
-					string[] tMQuestTemp = row.R2.Split(';');
-					string[] tMAPUsedTemp = row.R3.Split(';');
-					string[] tMDropRateTemp = row.R4.Split(';');
-					string[] tMDropRateTemp2 = row.R5.Split(';');
+					string[] location1 = row.R1.Split(';');
+					string[] location2 = row.R2.Split(';');
+					string[] location3 = row.R3.Split(';');
+					string[] location4 = row.R4.Split(';');
+					string[] location5 = row.R5.Split(';');
 
 					// Transposes five columns by four fields into per-field arrays, so index i is
 					// the i-th location of this material.
-					tMArea[0] = tMAreaTemp[0];
-					tMArea[1] = tMQuestTemp[0];
-					tMArea[2] = tMAPUsedTemp[0];
-					tMArea[3] = tMDropRateTemp[0];
-					tMArea[4] = tMDropRateTemp2[0];
+					tMArea[0] = location1[0];
+					tMArea[1] = location2[0];
+					tMArea[2] = location3[0];
+					tMArea[3] = location4[0];
+					tMArea[4] = location5[0];
 
-					tMQuest[0] = tMAreaTemp[1];
-					tMQuest[1] = tMQuestTemp[1];
-					tMQuest[2] = tMAPUsedTemp[1];
-					tMQuest[3] = tMDropRateTemp[1];
-					tMQuest[4] = tMDropRateTemp2[1];
+					tMQuest[0] = location1[1];
+					tMQuest[1] = location2[1];
+					tMQuest[2] = location3[1];
+					tMQuest[3] = location4[1];
+					tMQuest[4] = location5[1];
 
-					tMAPUsed[0] = tMAreaTemp[2];
-					tMAPUsed[1] = tMQuestTemp[2];
-					tMAPUsed[2] = tMAPUsedTemp[2];
-					tMAPUsed[3] = tMDropRateTemp[2];
-					tMAPUsed[4] = tMDropRateTemp2[2];
+					tMAPUsed[0] = location1[2];
+					tMAPUsed[1] = location2[2];
+					tMAPUsed[2] = location3[2];
+					tMAPUsed[3] = location4[2];
+					tMAPUsed[4] = location5[2];
 
-					tMDropRate[0] = tMAreaTemp[3];
-					tMDropRate[1] = tMQuestTemp[3];
-					tMDropRate[2] = tMAPUsedTemp[3];
-					tMDropRate[3] = tMDropRateTemp[3];
-					tMDropRate[4] = tMDropRateTemp2[3];
+					tMDropRate[0] = location1[3];
+					tMDropRate[1] = location2[3];
+					tMDropRate[2] = location3[3];
+					tMDropRate[3] = location4[3];
+					tMDropRate[4] = location5[3];
 
 					materialNameListOnce.Add(tMName);
 					materialImageList.Add(row.Mat_Image);

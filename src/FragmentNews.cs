@@ -151,22 +151,22 @@ namespace FGO_Helper
 				// SelectNodes returns null on no match, hence the empty fallback.
 				foreach (HtmlNode item in newsNodes ?? Enumerable.Empty<HtmlNode>())
 				{
-					HtmlDocument htmlDocument2 = new HtmlDocument();
-					htmlDocument2.LoadHtml(item.InnerHtml);
+					HtmlDocument listDocument = new HtmlDocument();
+					listDocument.LoadHtml(item.InnerHtml);
 
 					// Reparsed from InnerHtml so "//li" searches only this list, not the whole
 					// page.
-					HtmlNodeCollection newsNodes2 = htmlDocument2.DocumentNode.SelectNodes("//li");
+					HtmlNodeCollection itemNodes = listDocument.DocumentNode.SelectNodes("//li");
 
-					foreach (HtmlNode item2 in newsNodes2 ?? Enumerable.Empty<HtmlNode>())
+					foreach (HtmlNode newsItem in itemNodes ?? Enumerable.Empty<HtmlNode>())
 					{
 						try
 						{
 							// An item without a link, date or title throws here. Only that item is
 							// skipped, but the error message shows once per bad item.
-							string tempURL = MyHelperClass.newsSite + item2.ChildNodes["a"].Attributes["href"].Value;
-							string tempDate = item2.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "date").InnerText;
-							string tempTitle = MyHelperClass.htmlDecode(item2.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "title").InnerText);
+							string tempURL = MyHelperClass.newsSite + newsItem.ChildNodes["a"].Attributes["href"].Value;
+							string tempDate = newsItem.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "date").InnerText;
+							string tempTitle = MyHelperClass.htmlDecode(newsItem.Descendants("div").FirstOrDefault(x => x.Attributes.Contains("class") && x.Attributes["class"].Value == "title").InnerText);
 
 							myNewsList.Add(new NewsClass
 							{

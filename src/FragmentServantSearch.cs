@@ -434,8 +434,8 @@ namespace FGO_Helper
         bool isServantFavorite(string servantID)
         {
             ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", 0);
-            string ServantList = settings.GetString("list", "");
-            if (ServantList.Contains("id" + servantID + ";"))
+            string favoriteList = settings.GetString("list", "");
+            if (favoriteList.Contains("id" + servantID + ";"))
             {
                 return true;
             }
@@ -451,8 +451,8 @@ namespace FGO_Helper
         {
             ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", 0);
             ISharedPreferencesEditor editor = settings.Edit();
-            string ServantList = settings.GetString("list", "");
-            string newList = ServantList + "id" + servantID + ";";
+            string favoriteList = settings.GetString("list", "");
+            string newList = favoriteList + "id" + servantID + ";";
 
             editor.PutString("list", newList);
             editor.Commit();
@@ -466,8 +466,8 @@ namespace FGO_Helper
         {
             ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", 0);
             ISharedPreferencesEditor editor = settings.Edit();
-            string ServantList = settings.GetString("list", "");
-            string newList = ServantList.Replace("id" + servantID + ";", "");
+            string favoriteList = settings.GetString("list", "");
+            string newList = favoriteList.Replace("id" + servantID + ";", "");
 
             editor.PutString("list", newList);
             editor.Commit();
@@ -990,30 +990,30 @@ namespace FGO_Helper
             string skillInfo = "";
             try
             {
-                string nscript = "";
+                string skillText = "";
                 if (val != "")
                 {
-                    string[] nsplit = val.Split(';');
-                    if (nsplit[2] == "Passive")
+                    string[] skillParts = val.Split(';');
+                    if (skillParts[2] == "Passive")
                     {
-                        nscript += nsplit[0] + " (Passive)\n"
-                    + nsplit[1] + "\n\n";
+                        skillText += skillParts[0] + " (Passive)\n"
+                    + skillParts[1] + "\n\n";
                     }
-                    else if ((nsplit[1].ToLower().Contains(("<LEVEL>").ToLower()) == true) || (nsplit[1].ToLower().Contains(("<OVERCHARGE>").ToLower()) == true))
+                    else if ((skillParts[1].ToLower().Contains(("<LEVEL>").ToLower()) == true) || (skillParts[1].ToLower().Contains(("<OVERCHARGE>").ToLower()) == true))
                     {
-                        nscript += "Noble Phantasm: \n" + nsplit[0] + "\n"
-                    + nsplit[1] + "\nTarget: " + nsplit[2] + "\n\n";
+                        skillText += "Noble Phantasm: \n" + skillParts[0] + "\n"
+                    + skillParts[1] + "\nTarget: " + skillParts[2] + "\n\n";
                     }
                     else
                     {
-                        nscript += nsplit[0] + "\n"
-                    + nsplit[1] + "\nTarget: " + nsplit[2] + "\n\n";
+                        skillText += skillParts[0] + "\n"
+                    + skillParts[1] + "\nTarget: " + skillParts[2] + "\n\n";
                     }
 
                 }
 
 
-                skillInfo = nscript;
+                skillInfo = skillText;
             }
             catch (System.Exception)
             {

@@ -93,54 +93,54 @@ namespace FGO_Helper {
         #endregion
 
         public override View GetView(int position, View convertView, ViewGroup parent) {
-            View _view = convertView;
+            View row = convertView;
             // Rows are recycled. A reused row keeps the visibility and text it had before until it
             // is set below.
-            if (_view == null) {
-                _view = LayoutInflater.From(mContext).Inflate(
+            if (row == null) {
+                row = LayoutInflater.From(mContext).Inflate(
                     Resource.Layout.MaterialListLayout, null, false);
             }
 
-            TextView t1Col2 = _view.FindViewById<TextView>(Resource.Id.tv_material_col1_title);
-            TextView t2Col2 = _view.FindViewById<TextView>(Resource.Id.tv_material_col2_title);
-            TextView t3Col2 = _view.FindViewById<TextView>(Resource.Id.tv_material_col3_title);
-            TextView t4Col2 = _view.FindViewById<TextView>(Resource.Id.tv_material_col4_title);
-            TextView aCol2 = _view.FindViewById<TextView>(Resource.Id.tv_material_col1);
-            TextView bCol2 = _view.FindViewById<TextView>(Resource.Id.tv_material_col2);
-            TextView cCol2 = _view.FindViewById<TextView>(Resource.Id.tv_material_col3);
-            TextView dCol2 = _view.FindViewById<TextView>(Resource.Id.tv_material_col4);
+            TextView tvCol1Title = row.FindViewById<TextView>(Resource.Id.tv_material_col1_title);
+            TextView tvCol2Title = row.FindViewById<TextView>(Resource.Id.tv_material_col2_title);
+            TextView tvCol3Title = row.FindViewById<TextView>(Resource.Id.tv_material_col3_title);
+            TextView tvCol4Title = row.FindViewById<TextView>(Resource.Id.tv_material_col4_title);
+            TextView tvCol1 = row.FindViewById<TextView>(Resource.Id.tv_material_col1);
+            TextView tvCol2 = row.FindViewById<TextView>(Resource.Id.tv_material_col2);
+            TextView tvCol3 = row.FindViewById<TextView>(Resource.Id.tv_material_col3);
+            TextView tvCol4 = row.FindViewById<TextView>(Resource.Id.tv_material_col4);
 
             // Visibility is set in both branches because recycled rows carry over their old state.
             // Invisible rather than Gone keeps the row height, so an entry with an empty area acts
             // as a blank spacer. Only an exact "" hides the row; a null area is shown.
             if (mItems[position].materialArea == "") {
-                t1Col2.Visibility = ViewStates.Invisible;
-                t2Col2.Visibility = ViewStates.Invisible;
-                t3Col2.Visibility = ViewStates.Invisible;
-                t4Col2.Visibility = ViewStates.Invisible;
-                aCol2.Visibility = ViewStates.Invisible;
-                bCol2.Visibility = ViewStates.Invisible;
-                cCol2.Visibility = ViewStates.Invisible;
-                dCol2.Visibility = ViewStates.Invisible;
+                tvCol1Title.Visibility = ViewStates.Invisible;
+                tvCol2Title.Visibility = ViewStates.Invisible;
+                tvCol3Title.Visibility = ViewStates.Invisible;
+                tvCol4Title.Visibility = ViewStates.Invisible;
+                tvCol1.Visibility = ViewStates.Invisible;
+                tvCol2.Visibility = ViewStates.Invisible;
+                tvCol3.Visibility = ViewStates.Invisible;
+                tvCol4.Visibility = ViewStates.Invisible;
             } else {
-                t1Col2.Visibility = ViewStates.Visible;
-                t2Col2.Visibility = ViewStates.Visible;
-                t3Col2.Visibility = ViewStates.Visible;
-                t4Col2.Visibility = ViewStates.Visible;
-                aCol2.Visibility = ViewStates.Visible;
-                bCol2.Visibility = ViewStates.Visible;
-                cCol2.Visibility = ViewStates.Visible;
-                dCol2.Visibility = ViewStates.Visible;
+                tvCol1Title.Visibility = ViewStates.Visible;
+                tvCol2Title.Visibility = ViewStates.Visible;
+                tvCol3Title.Visibility = ViewStates.Visible;
+                tvCol4Title.Visibility = ViewStates.Visible;
+                tvCol1.Visibility = ViewStates.Visible;
+                tvCol2.Visibility = ViewStates.Visible;
+                tvCol3.Visibility = ViewStates.Visible;
+                tvCol4.Visibility = ViewStates.Visible;
             }
 
-            aCol2.Text = mItems[position].materialArea;
-            bCol2.Text = mItems[position].materialQuest;
-            cCol2.Text = MyHelperClass.removeZeroInFront(mItems[position].materialAPUsed);
+            tvCol1.Text = mItems[position].materialArea;
+            tvCol2.Text = mItems[position].materialQuest;
+            tvCol3.Text = MyHelperClass.removeZeroInFront(mItems[position].materialAPUsed);
             // The " %" suffix is added to whatever removeZeroInFront returns. Text is assigned
             // even on hidden spacer rows.
-            dCol2.Text = MyHelperClass.removeZeroInFront(mItems[position].materialDropRate) + " %";
+            tvCol4.Text = MyHelperClass.removeZeroInFront(mItems[position].materialDropRate) + " %";
 
-            return _view;
+            return row;
         }
     }
 }

@@ -284,13 +284,13 @@ namespace FGO_Helper
                 {
                     try
                     {
-                        var webClientSelectedValue = new System.Net.WebClient();
-                        var urlSelectedValue = new System.Uri(scriptHost + "/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_SHEET_ID&sheetName=UpdateSheet");
+                        var webClientUpdate = new System.Net.WebClient();
+                        var urlUpdate = new System.Uri(scriptHost + "/macros/s/YOUR_SCRIPT_ID/exec?sheetID=YOUR_SHEET_ID&sheetName=UpdateSheet");
                         //load every list of Info
-                        webClientSelectedValue.DownloadDataAsync(urlSelectedValue);
+                        webClientUpdate.DownloadDataAsync(urlUpdate);
                         // The handler is attached after the download starts, so it relies on
                         // completion being raised later, asynchronously.
-                        webClientSelectedValue.DownloadDataCompleted += (sender, e) =>
+                        webClientUpdate.DownloadDataCompleted += (sender, e) =>
                         {
                             try
                             {
@@ -301,11 +301,11 @@ namespace FGO_Helper
                                 sheetToJSONClass myDeserializedClass = JsonConvert.DeserializeObject<sheetToJSONClass>(data);
 
                                 //read myDeserializedClass
-                                foreach (var rate in myDeserializedClass.rows)
+                                foreach (var updateRow in myDeserializedClass.rows)
                                 {
                                     // Every row is checked. A row that is not newer clears
                                     // askUpdate, but a newer row shows its dialog regardless.
-                                    if (curVerNumber < rate.version_number)
+                                    if (curVerNumber < updateRow.version_number)
                                     {
                                         try
                                         {
@@ -313,26 +313,26 @@ namespace FGO_Helper
                                             alertDialog.SetTitle("Update");
                                             // This line expects update_feature to be non-null. An
                                             // empty string adds no extra text.
-                                            string addDot = rate.update_feature;
-                                            if (addDot != "")
+                                            string featureText = updateRow.update_feature;
+                                            if (featureText != "")
                                             {
-                                                addDot = "\n\n" + addDot;
+                                                featureText = "\n\n" + featureText;
                                             }
                                             // force_update 0 offers "Not Now". A value of 1 offers
                                             // only "Update", and since the dialog is not
                                             // cancelable, it can only be left through the store.
-                                            if (rate.force_update == 0)
+                                            if (updateRow.force_update == 0)
                                             {
-                                                alertDialog.SetMessage("There are new version for this app.\nDo you want to update now?" + addDot);
+                                                alertDialog.SetMessage("There are new version for this app.\nDo you want to update now?" + featureText);
                                                 alertDialog.SetNegativeButton("Not Now", (c, ev) =>
                                                 {
                                                     askUpdate = false;
                                                     alertDialog.Dispose();
                                                 });
                                             }
-                                            else if (rate.force_update == 1)
+                                            else if (updateRow.force_update == 1)
                                             {
-                                                alertDialog.SetMessage("There are important update for this app.\nPlease Update the App." + addDot);
+                                                alertDialog.SetMessage("There are important update for this app.\nPlease Update the App." + featureText);
                                             }
                                             alertDialog.SetNeutralButton("Update", (c, ev) =>
                                             {

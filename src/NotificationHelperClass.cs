@@ -151,9 +151,9 @@ namespace FGO_Helper
             // t is the offset from year 1 to 1970-01-01. Subtracting it turns .NET ticks into time
             // since the Unix epoch.
             TimeSpan t = (new DateTime(1970, 1, 1) - DateTime.MinValue);
-            long milliSecFromNow = (long) ((n.AddSeconds(-1 * t.TotalSeconds)).Ticks / TimeSpan.TicksPerMillisecond);
+            long milliSecSinceEpoch = (long) ((n.AddSeconds(-1 * t.TotalSeconds)).Ticks / TimeSpan.TicksPerMillisecond);
 
-            alarmManager.Set(AlarmType.RtcWakeup, milliSecFromNow, pendingIntent);
+            alarmManager.Set(AlarmType.RtcWakeup, milliSecSinceEpoch, pendingIntent);
         }
     }
 
