@@ -69,12 +69,11 @@ namespace FGO_Helper
             else
             {
                 // A load still pending for the recycled row is cancelled, so it cannot overwrite
-                // the blank. Looks up the Blank drawable by name at runtime; a missing resource
-                // throws here.
+                // the blank.
                 Picasso.With(Application.Context).CancelRequest(ivImage);
                 Picasso.With(Application.Context).CancelRequest(ivImageFrame);
-                ivImage.SetImageResource((int)typeof(Resource.Drawable).GetField("Blank").GetValue(null));
-                ivImageFrame.SetImageResource((int)typeof(Resource.Drawable).GetField("Blank").GetValue(null));
+                ivImage.SetImageResource(Resource.Drawable.Blank);
+                ivImageFrame.SetImageResource(Resource.Drawable.Blank);
                 // Invisible rather than Gone keeps the row layout at the same size.
                 tvMaxAtk.Visibility = ViewStates.Invisible;
                 tvMaxHP.Visibility = ViewStates.Invisible;

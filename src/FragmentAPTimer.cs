@@ -178,7 +178,7 @@ namespace FGO_Helper
             edSm.PutString("alarmTimeAP", dateVal.ToString(CultureInfo.InvariantCulture));
             edSm.Commit();
 
-            TimeSpan TS = Convert.ToDateTime(dateVal).Subtract(DateTime.Now);
+            TimeSpan TS = dateVal.Subtract(DateTime.Now);
             // Rounds to the nearest whole minute.
             int diff = Convert.ToInt32(TS.TotalMinutes);
             tvNextAlarm.Text = "Next Alarm:\n" + dateVal.ToString("dddd, MMMM dd 'at' hh:mm tt", CultureInfo.InvariantCulture) + "\n\nAP will be fully recovered within " + diff.ToString() + " minutes";
@@ -197,7 +197,7 @@ namespace FGO_Helper
             TimeSpan TS = dateTime.Subtract(DateTime.Now);
             int diff = Convert.ToInt32(TS.TotalMinutes);
 
-            if (DateTime.Now < Convert.ToDateTime(dateTime))
+            if (DateTime.Now < dateTime)
             {
                 // A saved alarm still in the future is scheduled again each time the view is
                 // created.

@@ -177,7 +177,7 @@ namespace FGO_Helper
             edSm.PutString("alarmTimeBP", dateVal.ToString(CultureInfo.InvariantCulture));
             edSm.Commit();
 
-            TimeSpan TS = Convert.ToDateTime(dateVal).Subtract(DateTime.Now);
+            TimeSpan TS = dateVal.Subtract(DateTime.Now);
             int diff = Convert.ToInt32(TS.TotalMinutes);
             tvNextAlarm.Text = "Next Alarm:\n" + dateVal.ToString("dddd, MMMM dd 'at' hh:mm tt", CultureInfo.InvariantCulture) + "\n\nBP will be fully recovered within " + diff.ToString() + " minutes";
         }
@@ -195,7 +195,7 @@ namespace FGO_Helper
             TimeSpan TS = dateTime.Subtract(DateTime.Now);
             int diff = Convert.ToInt32(TS.TotalMinutes);
 
-            if (DateTime.Now < Convert.ToDateTime(dateTime))
+            if (DateTime.Now < dateTime)
             {
                 // A saved alarm still in the future is scheduled again each time the view is
                 // created.

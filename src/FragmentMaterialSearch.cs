@@ -257,7 +257,7 @@ namespace FGO_Helper
 							materialQuest = materialQuestList[sort],
 							materialAPUsed = MyHelperClass.giveAdditionalZero(materialAPList[sort], 5),
 							materialDropRate = MyHelperClass.giveAdditionalZero(materialDropRateList[sort], 5),
-							materialSort = int.Parse(MyHelperClass.giveAdditionalZero(sort.ToString(), 5))
+							materialSort = sort
 						});
 
 						found = true;

@@ -88,7 +88,7 @@ namespace FGO_Helper
 					alertDialog.Dispose();
 
 					// Intent to View URL
-					Android.Net.Uri uri = Android.Net.Uri.Parse(("https://www.facebook.com/FateGO.USA/"));
+					Android.Net.Uri uri = Android.Net.Uri.Parse("https://www.facebook.com/FateGO.USA/");
 					Intent intent = new Intent(Intent.ActionView, uri);
 					StartActivity(intent);
 				});
@@ -141,10 +141,8 @@ namespace FGO_Helper
 					MyHelperClass.msgBoxLong("Error Getting News Data");
 					return;
 				}
-				string html = response;
-
 				HtmlDocument htmlDocument = new HtmlDocument();
-				htmlDocument.LoadHtml(html);
+				htmlDocument.LoadHtml(response);
 
 				HtmlNodeCollection newsNodes = htmlDocument.DocumentNode.SelectNodes("//ul[@class='list']");
 
@@ -235,7 +233,7 @@ namespace FGO_Helper
 					await MyHelperClass.waitInterstititalAdsFinished(FragmentManager);
 
 					// Intent to View URL
-					Android.Net.Uri uri = Android.Net.Uri.Parse((myNewsList[e.Position].url));
+					Android.Net.Uri uri = Android.Net.Uri.Parse(myNewsList[e.Position].url);
 					Intent intent = new Intent(Intent.ActionView, uri);
 					StartActivity(intent);
 				});

@@ -180,9 +180,8 @@ namespace FGO_Helper
         {
             // The replacements run in order, and &amp; is replaced first. So "&amp;lt;" becomes
             // "<", not "&lt;".
-            string intermittentVal = val.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
+            return val.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
                 .Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&#39;", "'").Replace("&laquo;", "<<").Replace("&raquo;", ">>");
-            return intermittentVal;
         }
 
         //add 0 in front in input if not maxlength
@@ -522,15 +521,13 @@ namespace FGO_Helper
             string[] words = curVerName.Split('.');
             // Expects curVerName to contain at least one dot. "1.2.3" gives "1.2"; "1" throws
             // IndexOutOfRange.
-            string n = words[0] + "." + words[1];
-            return n;
+            return words[0] + "." + words[1];
         }
 
         public static string getVersionNameX()
         {
             string[] words = curVerName.Split('.');
-            string n = words[0];
-            return n;
+            return words[0];
         }
 
         //add to APP AD Incrementer

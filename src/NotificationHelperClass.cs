@@ -56,10 +56,8 @@ namespace FGO_Helper
             notificationManager.Notify(notificationID, notification);
         }
 
-        public static void showNotificationRunActivity(Android.Content.Context appContext, int notificationID, string Title, string Message, Intent mIntent)
+        public static void showNotificationRunActivity(Android.Content.Context appContext, int notificationID, string Title, string Message, Intent intent)
         {
-            //get intent
-            Intent intent = mIntent;
             // The request code is notificationID, so each ID gets its own PendingIntent. OneShot
             // lets it fire only once.
             PendingIntent pendingIntent = PendingIntent.GetActivity(appContext, notificationID, intent, PendingIntentFlags.OneShot);
@@ -144,14 +142,13 @@ namespace FGO_Helper
             PendingIntent pendingIntent = PendingIntent.GetBroadcast(appContext, notificationID, intent, PendingIntentFlags.UpdateCurrent);
 
             AlarmManager alarmManager = (AlarmManager)appContext.GetSystemService(Context.AlarmService);
-            DateTime d = dateTime;
             
             //fix the System Time Zone to Correctly Run the Notification
-            DateTime n = TimeZoneInfo.ConvertTimeToUtc(d);
-            // t is the offset from year 1 to 1970-01-01. Subtracting it turns .NET ticks into time
-            // since the Unix epoch.
-            TimeSpan t = (new DateTime(1970, 1, 1) - DateTime.MinValue);
-            long milliSecSinceEpoch = (long) ((n.AddSeconds(-1 * t.TotalSeconds)).Ticks / TimeSpan.TicksPerMillisecond);
+            DateTime utcDateTime = TimeZoneInfo.ConvertTimeToUtc(dateTime);
+            // epochOffset is the offset from year 1 to 1970-01-01. Subtracting it turns .NET ticks
+            // into time since the Unix epoch.
+            TimeSpan epochOffset = new DateTime(1970, 1, 1) - DateTime.MinValue;
+            long milliSecSinceEpoch = utcDateTime.AddSeconds(-1 * epochOffset.TotalSeconds).Ticks / TimeSpan.TicksPerMillisecond;
 
             alarmManager.Set(AlarmType.RtcWakeup, milliSecSinceEpoch, pendingIntent);
         }
@@ -171,7 +168,6 @@ namespace FGO_Helper
             Intent newIntent = new Intent(context, typeof(MainActivity));
 
             PendingIntent pendingIntent = PendingIntent.GetActivity(context, notificationID, newIntent, PendingIntentFlags.CancelCurrent);
-            NotificationManagerCompat notificationManager = NotificationManagerCompat.From(context);
 
             NotificationHelperClass.showNotificationRunActivity(context, notificationID, title, message, new Intent(context, typeof(MainActivity)));
         }

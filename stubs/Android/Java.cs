@@ -27,6 +27,7 @@ namespace Android.Text.Style { public class URLSpan { } }
 namespace Android.Views.InputMethods { public class InputMethodManager { } }
 namespace Android.Gms.Ads.Formats { public class NativeAd { } }
 namespace Android.Gms.Ads.Reward { public interface IRewardItem { } }
+namespace Android.Support.V4.App { public class NotificationManagerCompat { } }
 namespace Android.Support.V4.Util { public static class ObjectsCompat { } }
 namespace Android.Support.V4.View { public class ViewPager { } }
 namespace Android.Support.V7.Cardview { public static class CardViewCompat { } }

@@ -1,6 +1,5 @@
 // Stand-in for the Android Support libraries (v4 and v7 AppCompat): AppCompatActivity and its action
-// bar, the support AlertDialog, DrawerLayout with ActionBarDrawerToggle, Toolbar and
-// NotificationManagerCompat.
+// bar, the support AlertDialog, DrawerLayout with ActionBarDrawerToggle and Toolbar.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -106,13 +105,5 @@ namespace Android.Support.V4.Widget
         }
 
         internal override IEnumerable<Android.Views.View> Shown() => open ? base.Shown() : base.Shown().Take(1);
-    }
-}
-
-namespace Android.Support.V4.App
-{
-    public class NotificationManagerCompat : Java.Lang.Object
-    {
-        public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat();
     }
 }
