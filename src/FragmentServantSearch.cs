@@ -433,7 +433,7 @@ namespace FGO_Helper
         /// </summary>
         bool isServantFavorite(string servantID)
         {
-            ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", 0);
+            ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", FileCreationMode.Private);
             string favoriteList = settings.GetString("list", "");
             if (favoriteList.Contains("id" + servantID + ";"))
             {
@@ -449,7 +449,7 @@ namespace FGO_Helper
         /// </summary>
         void setServantFavorite(string servantID)
         {
-            ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", 0);
+            ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", FileCreationMode.Private);
             ISharedPreferencesEditor editor = settings.Edit();
             string favoriteList = settings.GetString("list", "");
             string newList = favoriteList + "id" + servantID + ";";
@@ -464,7 +464,7 @@ namespace FGO_Helper
         /// </summary>
         void removeServantFavorite(string servantID)
         {
-            ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", 0);
+            ISharedPreferences settings = Android.App.Application.Context.GetSharedPreferences("ServantFavorite", FileCreationMode.Private);
             ISharedPreferencesEditor editor = settings.Edit();
             string favoriteList = settings.GetString("list", "");
             string newList = favoriteList.Replace("id" + servantID + ";", "");
