@@ -124,9 +124,9 @@ namespace FGO_Helper
                 // list stays empty until the fragment is created again.
                 string jsonSheet = Encoding.UTF8.GetString(e.Result);
 
-                sheetToJSONClass t = JsonConvert.DeserializeObject<sheetToJSONClass>(jsonSheet);
+                sheetToJSONClass sheet = JsonConvert.DeserializeObject<sheetToJSONClass>(jsonSheet);
 
-                foreach (Row x in t.rows)
+                foreach (Row x in sheet.rows)
                 {
                     // A row without an ID is dropped from all ten lists at once, which keeps the
                     // indexes aligned.

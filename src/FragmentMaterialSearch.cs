@@ -125,19 +125,19 @@ namespace FGO_Helper
 
 			try
 			{
-				var getResult = Encoding.UTF8.GetString(e.Result);
+				var jsonSheet = Encoding.UTF8.GetString(e.Result);
 				// Both region tabs are renamed to one key so a single class can deserialize either
 				// region.
-				getResult = getResult.Replace("FGO_NA", "FGOMaterial").Replace("FGO_JP", "FGOMaterial");
+				jsonSheet = jsonSheet.Replace("FGO_NA", "FGOMaterial").Replace("FGO_JP", "FGOMaterial");
 
-				var tempResult = JsonConvert.DeserializeObject<sheetToJSONClass>(getResult);
+				var sheet = JsonConvert.DeserializeObject<sheetToJSONClass>(jsonSheet);
 				string tMName = "";
 				string[] tMArea = new string[5];
 				string[] tMQuest = new string[5];
 				string[] tMAPUsed = new string[5];
 				string[] tMDropRate = new string[5];
 
-				foreach (var row in tempResult.rows)
+				foreach (var row in sheet.rows)
 				{
 					tMName = row.Name;
 					// Each R column holds one location as "area;quest;AP;drop rate". A value with

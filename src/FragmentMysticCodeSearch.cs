@@ -106,11 +106,11 @@ namespace FGO_Helper
 
 			try
 			{
-				var getResult = Encoding.UTF8.GetString(e.Result);
+				var jsonSheet = Encoding.UTF8.GetString(e.Result);
 
-				var tempResult = JsonConvert.DeserializeObject<sheetToJSONClass>(getResult);
+				var sheet = JsonConvert.DeserializeObject<sheetToJSONClass>(jsonSheet);
 
-				foreach (var row in tempResult.rows)
+				foreach (var row in sheet.rows)
 				{
 					bool found = false;
 					for (int i = 0; i < MCNameOnce.Count; i++)
