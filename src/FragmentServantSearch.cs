@@ -829,9 +829,7 @@ namespace FGO_Helper
                 string servantMaxHP = maxHPInt.ToString("#,##0");
 
 
-                string addedDetail = "";
-
-                addedDetail = "Class \t\t\t: " + myServantList[e.Position].servantClass + "\n"
+                string addedDetail = "Class \t\t\t: " + myServantList[e.Position].servantClass + "\n"
                 + "Cost \t\t\t: " + myServantList[e.Position].servantCost + "\n"
                 + "Max ATK \t: " + servantMaxATK + "\n"
                 + "Max HP \t: " + servantMaxHP + "\n \n"
@@ -844,8 +842,7 @@ namespace FGO_Helper
 
                 //deck image
                 string[] deckImageSrc = myServantList[e.Position].servantDeck.Split(';');
-                string[] deckImg;
-                deckImg = new string[] { MyHelperClass.imagePattern(deckImageSrc[0]), MyHelperClass.imagePattern(deckImageSrc[1]), MyHelperClass.imagePattern(deckImageSrc[2]), MyHelperClass.imagePattern(deckImageSrc[3]), MyHelperClass.imagePattern(deckImageSrc[4]) };
+                string[] deckImg = new string[] { MyHelperClass.imagePattern(deckImageSrc[0]), MyHelperClass.imagePattern(deckImageSrc[1]), MyHelperClass.imagePattern(deckImageSrc[2]), MyHelperClass.imagePattern(deckImageSrc[3]), MyHelperClass.imagePattern(deckImageSrc[4]) };
 
                 var hitInfo = "Quick Hit \t: " + myServantList[e.Position].servantQuickHit + "\n"
                 + "Art Hit \t\t\t: " + myServantList[e.Position].servantArtHit + "\n"
